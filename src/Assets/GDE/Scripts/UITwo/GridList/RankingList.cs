@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class RankingList : GridPanelBase {
+
+    public enum ListCategory {
+        BEST,
+        WEEK,
+		MASTERY,
+		NOTORIOUS,
+		DUNGEON,
+		NEW_RANKING,
+	}
+
+    public void ResetList(int Category, string SelectedKey = "") {
+        LoadingPanel.Open(string.Empty);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Baseクラス・リストの要素に使われるもの
+/// </summary>
+public class RowDataBase {
+	public RowDataBase() {
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OpenConfig : MonoBehaviour {
+	public void DoAction()
+	{
+		ConfigPanel.Open();
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BattlePickManager : MonoBehaviour
+{
+	public BattlePickManager ()
+	{
+	}
+
+	void Start ()
+	{
+	}
+	
+
+	void Update ()
+	{
+	}
+}

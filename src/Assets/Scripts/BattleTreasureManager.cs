@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BattleTreasureManager : MonoBehaviour
+{
+	public BattleTreasureManager ()
+	{
+	}
+
+	void Start ()
+	{
+	}
+	
+
+	void Update ()
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BlankCard : MonoBehaviour
+{
+	public BlankCard ()
+	{
+	}
+
+	void Start ()
+	{
+	}
+	
+
+	void Update ()
+	{
+	}
+}
