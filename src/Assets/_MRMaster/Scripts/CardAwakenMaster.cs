@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using MasterConverters;
 using UnityEngine;
 
 public class CardAwakenMaster : MasterBase

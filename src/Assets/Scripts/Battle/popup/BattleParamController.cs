@@ -45,11 +45,11 @@ public class BattleParamController: MonoBehaviour {
 
 
 	public void SetPointsJustNow(BattlerData battler){
-		HPSlider.maxValue = battler.MaxHP;
-		HPSlider.value = battler.HP;
-		HPBeforeSlider.maxValue = battler.MaxHP;
+		HPSlider.maxValue = (float)battler.MaxHP;
+		HPSlider.value = (float)battler.HP;
+		HPBeforeSlider.maxValue = (float)battler.MaxHP;
 		if (!object.ReferenceEquals (PPBeforeSlider, null)) {
-			PPBeforeSlider.maxValue = battler.MaxPP;
+			PPBeforeSlider.maxValue = (float)battler.MaxPP;
 		}
 		if (!object.ReferenceEquals (LblHP, null)) {
 			if (battler.AilmentList.Is ("Shield")) {
@@ -59,8 +59,8 @@ public class BattleParamController: MonoBehaviour {
 			}
 		}
 		if (!object.ReferenceEquals (PPSlider, null)) {
-			PPSlider.maxValue = battler.MaxPP;
-			PPSlider.value = battler.PP;
+			PPSlider.maxValue = (float)battler.MaxPP;
+			PPSlider.value = (float)battler.PP;
 			LblPP.text = string.Format ("{0}/{1}", battler.PP.ToString (), battler.MaxPP.ToString ());
 		}
 	}
