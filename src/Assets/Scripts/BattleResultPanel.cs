@@ -28,7 +28,7 @@ public class BattleResultPanel : Singleton<BattleResultPanel>
 		Dialog.SetActive (true);
 		LblBody.text = string.Format (LangManager.GetString ("TEXT_BATTLE_RESULT_BODY"), con.ThisDungeon.DispName, con.DifficultyName);
 		SetScore ();
-		UserData.Instance.OpenTutorial (TUTORIAL.BATTLE_RESULT, -1);
+		UserData.Instance.OpenTutorial ((int)UserData.TutorialType.BattleResult, -1);
 	}
 
 	public void OpenEscape (BattleController con)

@@ -1,17 +1,13 @@
 using UnityEngine;
 
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
+/// <summary>
+/// Plays the sound effect named key.
+/// </summary>
+public class SoundThrower : MonoBehaviour {
 
-public class CancelButtonSound : SoundThrower, IPointerClickHandler
-{
-    void OnEnable()
-    {
-        key = "open";
-    }
+	public string key;
 
-    public void OnPointerClick (PointerEventData e)
-    {
-        DoAction();
-    }
+	public void DoAction() {
+		AudioManager.PlaySE(key);
+	}
 }
