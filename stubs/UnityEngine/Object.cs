@@ -132,10 +132,19 @@ namespace UnityEngine
 				fields = new List<FieldInfo>();
 				for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsInitOnly) fields.Add(f);
+						if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType)) fields.Add(f);
 				fieldCache[type] = fields;
 			}
 			foreach (var f in fields) f.SetValue(dst, Remap(f.GetValue(src), map));
+		}
+
+		// As in Unity, only what the serializer keeps is copied: the other fields keep their initial values.
+		static bool Serialized(Type t)
+		{
+			if (t.IsArray) return Serialized(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+				|| (t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t)) || t.Namespace == "UnityEngine";
 		}
 
 		// Objects inside the copied hierarchy become their copies; arrays and lists are copied with their elements remapped.
