@@ -255,7 +255,7 @@ public class BattleController : Singleton<BattleController> {
 	private void IntoPickLoop(){
 		PickLoop--;
 		PickRarityLoop = PickRarityLoop.OrderBy(p=> UnityEngine.Random.Range(0,100)).ToArray();
-		this.BasicData.PickPoolList.Sort( (a,b)=> UnityEngine.Random.Range(-100,100));
+		this.BasicData.PickPoolList = this.BasicData.PickPoolList.OrderBy(c => UnityEngine.Random.Range(-100,100)).ToList();
 		RecentRarity = PickRarityLoop.First();
 		PickRarityLoop = PickRarityLoop.Skip(1).ToArray();
 		this.DoPickCard(true);
@@ -267,7 +267,7 @@ public class BattleController : Singleton<BattleController> {
 		EnemyBattler.ThisParamCon.SetAllImmediate(EnemyBattler);
 
 		if(BattleFirst){
-			this.BasicData.PickPoolList.Sort( (a,b)=> UnityEngine.Random.Range(-100,100));
+			this.BasicData.PickPoolList = this.BasicData.PickPoolList.OrderBy(c => UnityEngine.Random.Range(-100,100)).ToList();
 		}
 
 		this.SaveData();
@@ -1484,7 +1484,7 @@ public class BattleController : Singleton<BattleController> {
 		var result = new List<StoredCardData>();
 		var totalList = this.TotalPickList();
 		var randPoolList = this.RandomPickList();
-		randPoolList.Sort( (a,b)=> r.Next(-1,2));
+		randPoolList = randPoolList.OrderBy(c => r.Next()).ToList();
 		var RandomPickListIds = new List<string>();
 		randPoolList.ForEach( m => RandomPickListIds.Add( m.ID ) );
 

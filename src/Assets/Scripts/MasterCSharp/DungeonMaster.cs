@@ -464,7 +464,7 @@ public class DungeonMaster : MasterBase
 		{
 			int max = t.Year * 365 + t.Month * 31 + t.Day + 777777;
 			System.Random rand = new System.Random(max);
-			tmp.Sort((a, b) => rand.Next(-1,2));
+			tmp = tmp.OrderBy(c => rand.Next()).ToList();
 		}
 		else if(Rogue) // Every times
 		{
@@ -478,7 +478,7 @@ public class DungeonMaster : MasterBase
 						+ BattleController.Instance.BasicData.BattleStartTime.Minute * 60
 						+ BattleController.Instance.BasicData.BattleStartTime.Second
 						, true, BattleController.Instance.BasicData.BattleStartTime.ToString());
-			tmp.Sort((a, b) => rand.Next(-1,2));
+			tmp = tmp.OrderBy(c => rand.Next()).ToList();
 		}
 
 		for(int r = 1; r <= 4; r++)
