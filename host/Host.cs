@@ -6,23 +6,35 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// The start: the Unity player's part. It boots the game, runs frames, prints the log and what the screen shows,
-/// and takes button presses from standard input: "Class[#n].Method [argument]", "wait [seconds]", "quit".
+/// and takes button presses from standard input: "Class[#n].Method [argument]" (with a trailing "&": the next line a frame later),
+/// "wait [seconds]", "quit".
 /// </summary>
 public static class Host {
 
 	public const float STEP_SECONDS = 3f;
 
-	// Saves go to the folder given as the first argument, or in DUNGEON_DECK_DATA, or a per-user folder
+	// Saves go to the folder given as the first argument, or in DUNGEON_DECK_DATA, or a per-user folder.
+	// Further arguments are held while the game boots: a key name (Escape) or "touch" (one finger on the screen).
 	public static void Main(string[] args) {
 		string data = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("DUNGEON_DECK_DATA")
 			?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dungeon-deck");
 		Console.WriteLine("Save data: " + data + "\nPress a button with Class[#n].Method [argument]; also: wait [seconds], quit.");
 		Scenes.Boot(data);
+		foreach (var held in args.Skip(1)) {
+			if (held == "touch") {
+				Player.TouchCount = 1;
+			} else {
+				Player.HeldKeys.Add(Enum.Parse<KeyCode>(held, true));
+			}
+		}
 		Step(10f);
+		Player.TouchCount = 0;
+		Player.HeldKeys.Clear();
 		string line;
 		while (!Player.QuitRequested && (line = Console.ReadLine()) != null) {
 			line = line.Trim();
@@ -32,6 +44,10 @@ public static class Host {
 			if (line.StartsWith("wait")) {
 				float.TryParse(line.Substring(4), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds);
 				Step(seconds > 0 ? seconds : STEP_SECONDS);
+			} else if (line.EndsWith("&")) {
+				// a quick press: the next line comes a frame later (a tap while effects still play)
+				Press(line.TrimEnd('&', ' '));
+				Step(Player.FrameTime);
 			} else if (line.Length > 0) {
 				Press(line);
 				Step(STEP_SECONDS);
@@ -48,7 +64,7 @@ public static class Host {
 	}
 
 	// Unity tells every script that the application quits
-	static void Quit() {
+	public static void Quit() {
 		foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour))) {
 			b.GetType().GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
 		}
@@ -87,7 +103,7 @@ public static class Host {
 			}
 			var method = methods.FirstOrDefault(m => Fits(m, arg)) ?? throw new ArgumentException("no " + line);
 			var ps = method.GetParameters();
-			var values = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+			var values = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.IsOptional ? p.DefaultValue : new PointerEventData()).ToArray();
 			var result = method.Invoke(method.IsStatic ? null : self, values);
 			if (result is IEnumerator routine && target is MonoBehaviour mb) {
 				mb.StartCoroutine(routine);
@@ -97,9 +113,10 @@ public static class Host {
 		}
 	}
 
+	// A pointer handler (OnPointerEnter...) gets the pointer's event from the engine
 	static bool Fits(MethodInfo m, string arg) {
 		var ps = m.GetParameters();
-		return ps.Skip(arg == null ? 0 : 1).All(p => p.IsOptional) && (arg == null || ps.Length > 0);
+		return ps.Skip(arg == null ? 0 : 1).All(p => p.IsOptional || p.ParameterType == typeof(PointerEventData)) && (arg == null || ps.Length > 0);
 	}
 
 	static Type TypeNamed(string name) {

@@ -47,8 +47,21 @@ public static class Scenes {
 
 	static List<GameObject> roots;
 
-	// A fresh start: Application paths, then the init scene. Later scenes are built when the scripts load them.
+	// The game's static fields as a new process has them (a test process boots many times); its caches start empty
+	static Dictionary<FieldInfo, object> statics;
+
+	// A fresh start: the game's statics, Application paths, then the init scene. Later scenes are built when the scripts load them.
 	public static void Boot(string persistentPath) {
+		statics = statics ?? typeof(MainMenu).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+		foreach (var field in statics) {
+			field.Key.SetValue(null, field.Value);
+			(field.Value as System.Collections.IDictionary)?.Clear();
+			if (field.Value is System.Collections.IList list && !list.IsFixedSize) {
+				list.Clear();
+			}
+		}
 		Player.Reset();
 		Application.dataPath = Path.Combine(RepoRoot(), "src", "Assets");
 		Directory.CreateDirectory(persistentPath);
@@ -114,9 +127,19 @@ public static class Scenes {
 		Add<LoadingPanel>();
 		var dialog = Add<DialogPanel>();
 		dialog.Window = Panel(dialog.gameObject, "Window");
+		// the window's buttons make their click sounds; the back key presses Cancel
+		Add<OKButtonSound>(dialog.Window, "BtnOK");
+		var back = Add<BackButtonApplyHandler>(dialog.Window, "BtnCancel");
+		back.gameObject.AddComponent<CancelButtonSound>();
+		back.Target = dialog.gameObject;
+		back.Action = "Cancel";
+		dialog.BtnCancel = back.gameObject;
 		Add<DescPanel>();
 		Add<ConfigPanel>();
-		Add<RewardListManager>();
+		// the reward list and its close-up of a new card open when there are rewards
+		var rewards = Add<RewardListManager>();
+		rewards.Target = Closed<CardList>(rewards.gameObject);
+		rewards.Closing = rewards.Target.closing = Closed<ClosingCard>(rewards.gameObject);
 	}
 
 	// The town: the menu with its panels (closed ones open with Class.SetActive True)
@@ -124,6 +147,7 @@ public static class Scenes {
 		var menu = Add<MainMenu>();
 		menu.Controller = true;
 		var town = menu.gameObject;
+		menu.NewDungeonpanel = Panel(town, "NewDungeonpanel");
 		Add<MainHeaderManager>(town);
 		foreach (LabelAlertTown.ALERT_TYPE type in Enum.GetValues(typeof(LabelAlertTown.ALERT_TYPE))) {
 			Add<LabelAlertTown>(town, "Alert" + type).ThisType = type;
@@ -144,6 +168,12 @@ public static class Scenes {
 		foreach (var pack in Masters.GetAll<CardPackMaster>()) {
 			Add<CardPackRow>(shop.gameObject, "Pack" + pack.SeriesNo).SeriesNo = pack.SeriesNo;
 		}
+		// the town's buttons to the card box (LevelLoader#0) and the dungeon gate (LevelLoader#1)
+		foreach (var scene in new[] { "menu-cards", "menu-dungeon" }) {
+			var loader = Add<LevelLoader>(town, scene);
+			loader.LevelName = scene;
+			loader.Additive = true;
+		}
 		Add<MainOtherManager>();
 	}
 
@@ -154,6 +184,7 @@ public static class Scenes {
 		prepare.Dungeons = Add<DungeonList>(prepare.DungeonPanel);
 		prepare.DiffPanel = Panel(root, "DiffPanel");
 		prepare.Diffs = Add<DifficultyList>(prepare.DiffPanel);
+		Add<DifficultyRankingRow>(prepare.DiffPanel, "RankingButton");
 		prepare.DeckPanel = Panel(root, "DeckPanel");
 		prepare.Decks = Add<DeckList>(prepare.DeckPanel);
 		prepare.Decks.ListType = DeckRow.OBJECT_TYPE.FOR_ADVENTURE;
@@ -169,10 +200,18 @@ public static class Scenes {
 	// The card box: the list fills itself once the scene has started
 	static void CardBox() {
 		var list = Cards(null, "CardList", SelectionCard.CARD_TYPE.POSS_CARD);
+		list.SearchPanel = Panel(list.gameObject, "SearchPanel");
 		Add<PossCardViewer>(list.gameObject);
 		var start = list.gameObject.AddComponent<MsgThrower>();
 		start.Target = list.gameObject;
 		start.Action = "InitPagingData";
+		start.wait = 0.1f;
+		// the dictionary tab: opened with CardList#n.SetActive True, it fills itself
+		var dict = Cards(Root("Dictionary"), "DictList", SelectionCard.CARD_TYPE.DICT);
+		dict.gameObject.SetActive(false);
+		start = dict.gameObject.AddComponent<MsgThrower>();
+		start.Target = dict.gameObject;
+		start.Action = "InitDictPagingData";
 		start.wait = 0.1f;
 	}
 
@@ -189,18 +228,29 @@ public static class Scenes {
 		player.Opponent = enemy;
 		enemy.Opponent = player;
 		Add<BattleHandCardManager>(root);
+		// the popups start closed, each with its list inside
 		var pick = Add<BattlePickCardManager>(root);
-		pick.EnemyImages = Enumerable.Range(0, 3).Select(i => Add<RawImage>(pick.gameObject, "EnemyImage" + i)).ToArray();
-		Add<BattleResultPanel>(root);
-		Add<BattleLogPanel>(root);
-		Add<BattleDeckPanel>(root);
+		pick.DialogTarget = Panel(pick.gameObject, "Dialog");
+		pick.ListManager = Cards(pick.DialogTarget, "PickCards", SelectionCard.CARD_TYPE.PICK_CARD);
+		pick.EnemyImages = Enumerable.Range(0, 3).Select(i => Add<RawImage>(pick.DialogTarget, "EnemyImage" + i)).ToArray();
+		var result = Add<BattleResultPanel>(root);
+		result.Dialog = Panel(result.gameObject, "Dialog");
+		var log = Add<BattleLogPanel>(root);
+		log.Target = Panel(log.gameObject, "Panel");
+		log.Logs = Add<BattleLogs>(log.Target, "Logs");
+		var deck = Add<BattleDeckPanel>(root);
+		deck.Target = Panel(deck.gameObject, "Panel");
+		deck.Cards = Cards(deck.Target, "DeckCards", SelectionCard.CARD_TYPE.VIEW);
 		var statements = Add<BattleStatementPanel>(root);
-		statements.PAilList = new List<BattleAilmentListManager> { Add<BattleAilmentListManager>(statements.gameObject, "PlayerAilments") };
-		statements.EAilList = new List<BattleAilmentListManager> { Add<BattleAilmentListManager>(statements.gameObject, "EnemyAilments") };
+		statements.Target = Panel(statements.gameObject, "Panel");
+		statements.PAilList = new List<BattleAilmentListManager> { Add<BattleAilmentListManager>(statements.Target, "PlayerAilments") };
+		statements.EAilList = new List<BattleAilmentListManager> { Add<BattleAilmentListManager>(statements.Target, "EnemyAilments") };
 		statements.PAilList[0].ViewAll = statements.EAilList[0].ViewAll = true;
 		Add<BattleButtonEnableManager>(root);
 		Add<EnemyFigurePanel>(root);
-		Add<BossAppearPanelManager>(root);
+		var boss = Add<BossAppearPanelManager>(root);
+		boss.DSTarget = Panel(boss.gameObject, "DSTarget");
+		boss.BossTarget = Panel(boss.gameObject, "BossTarget");
 		Add<BattlePickDeckManager>(root);
 		Add<NextActionLabelManager>(root);
 		Add<CheckEnemyAct>(root);
@@ -208,6 +258,7 @@ public static class Scenes {
 		Add<BattleTimer>(root, "ThinkTime").ThisType = BattleTimer.TimerType.WAIT;
 		var controller = Add<BattleController>(root);
 		controller.BattleParent = root;
+		controller.MenuPanel = Panel(root, "MenuPanel");
 		controller.PlayerBattler = player;
 		controller.EnemyBattler = enemy;
 	}

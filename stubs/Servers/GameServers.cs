@@ -73,12 +73,15 @@ public static class GameServers
 		return answer;
 	}
 
+	// While set, the server-time page is down (its requests end in an error); only tests set it.
+	public static bool TimePageDown;
+
 	// Answers an http(s) request that WWW makes; false = no answer (the request ends in an error, as with no network).
 	public static bool TryAnswer(string url, string postData, out string text)
 	{
 		text = null;
 		Uri uri;
-		if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.Host != "apps.studio.example" || uri.AbsolutePath != "/date2.php") return false;
+		if (TimePageDown || !Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.Host != "apps.studio.example" || uri.AbsolutePath != "/date2.php") return false;
 		// [year, month, day, hour, minute, second] of the clock, as strings
 		text = JsonMapper.ToJson(DateTime.Now.ToString("yyyy,M,d,H,m,s", CultureInfo.InvariantCulture).Split(','));
 		return true;

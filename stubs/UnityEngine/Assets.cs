@@ -35,8 +35,9 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
 		public AudioClip clip { get; set; }
-		public void Play() {}
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) {}
+		// Nothing is heard: the host's log says what plays
+		public void Play() { Console.Out.WriteLine("[music] " + clip?.name); }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { Console.Out.WriteLine("[sound] " + clip?.name + " " + volume); }
 	}
 
 	// A bundle is a folder; art and sound are missing, so textures and clips are blank placeholders of the asked name.

@@ -53,4 +53,56 @@ public static class Play {
 		Press("BattleController.CloseResult", () => Find<MainMenu>());
 		return folder;
 	}
+
+	// A new player reaches the town and waits while it loads
+	public static string BootToLoadedTown() {
+		string folder = BootToTown();
+		Until(() => !LoadingPanel.Instance.gameObject.activeSelf);
+		return folder;
+	}
+
+	// The same player starts the game again and goes on to the town, which has loaded
+	public static void ReturnToTown(string folder) {
+		Scenes.Boot(folder);
+		Until(() => Find<OpeningController>());
+		Press("OpeningController.TouchScreen", () => Find<TitleController>());
+		Press("TitleController.ClickStartGame", () => Find<MainMenu>());
+		Until(() => !LoadingPanel.Instance.gameObject.activeSelf);
+	}
+
+	public static bool BattleReady() {
+		return Find<BattleController>() && BattleController.Instance.Interactive;
+	}
+
+	// A new player's first battle, started from the title; in another dungeon or difficulty when one is named
+	public static string StartBattle(string dungeon = "D0000001", int difficulty = 0) {
+		string folder = BootToTitle();
+		BattleController.InitDungeonID = dungeon;
+		BattleController.DungeonDifficulty = difficulty;
+		Press("TitleController.ClickStartGame", BattleReady);
+		return folder;
+	}
+
+	// The draw is random: the test names the card in this place of the hand
+	public static StoredCardData InHand(string id, int place = 0) {
+		var card = BattleController.Instance.PlayerBattler.CardList.HandCards[place];
+		card.CardID = id;
+		return card;
+	}
+
+	// The button of the card's widget
+	public static string Tap(StoredCardData card) {
+		return "SelectionCard#" + Host.Live(typeof(SelectionCard)).FindIndex(s => ((SelectionCard)s).ThisCard == card) + ".OnDecide";
+	}
+
+	// The player fells the enemy with a Slash and takes the offered card in this place (tapped twice, as on the screen)
+	public static StoredCardData WinFloor(int place = 0) {
+		var battle = BattleController.Instance;
+		battle.EnemyBattler.HP = 1;
+		Press(Tap(InHand("C0000001")), () => battle.PickingCard && battle.Interactive);
+		var offer = BattlePickCardManager.Instance.ListManager.GetComponentsInChildren<SelectionCard>()[place];
+		offer.GetComponent<SelectionCardOperater>().OnPointerClick(null);
+		offer.GetComponent<SelectionCardOperater>().OnPointerClick(null);
+		return offer.ThisCard;
+	}
 }

@@ -318,7 +318,7 @@ public class GameData : Singleton<GameData> {
 				LoadingPanel.Close ();
 				DialogPanel.OpenDialog(IsJp ? "音声データ取得に失敗しました。\n再実行してください。\n\n問題が解決しない場合は、開発者までご連絡ください。\ninfo@studio.example":"Failed to load audio data.\nPlease Retry.\n\nIf the problem persists, contact me.\ninfo@studio.example",delegate(bool t2) {
 					Caching.CleanCache();
-					GetTextureData();
+					GetSoundData();
 				});
 			}
 		}));

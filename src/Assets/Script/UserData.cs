@@ -188,7 +188,7 @@ public class UserData : Singleton<UserData> {
 	}
 
 	public double CurrentGem {
-		get { return BasicData.Gem + BasicData.PurchasedGem + TempGem; }
+		get { return BasicData.Gem + BasicData.PurchasedGem - BasicData.UsedPurchasedGem + TempGem; }
 	}
 
 	public double CurrentFame {
@@ -212,7 +212,7 @@ public class UserData : Singleton<UserData> {
 	}
 
 	public bool EnoughGem(double value) {
-		return BasicData.Gem + BasicData.PurchasedGem >= value;
+		return BasicData.Gem + BasicData.PurchasedGem - BasicData.UsedPurchasedGem >= value;
 	}
 
 	public bool EnoughFame(double value) {
@@ -250,13 +250,13 @@ public class UserData : Singleton<UserData> {
 		MainHeaderManager.ReloadData();
 	}
 
-	// Free gems are spent before purchased ones
+	// Free gems are spent before purchased ones; the server's PurchasedGem stays what was bought
 	public void ApplyTempCurrency() {
 		BasicData.Gold += TempGold;
 		BasicData.Fame += TempFame;
 		BasicData.Gem += TempGem;
 		if (BasicData.Gem < 0) {
-			BasicData.PurchasedGem += BasicData.Gem;
+			BasicData.UsedPurchasedGem -= BasicData.Gem;
 			BasicData.Gem = 0;
 		}
 		TempGold = TempGem = TempFame = 0;
@@ -303,6 +303,7 @@ public class UserData : Singleton<UserData> {
 			BasicData.SharedBonusCount--;
 			GainStockSoul(1);
 			SaveBasic();
+			MainHeaderManager.ReloadData();
 		}
 	}
 #endregion
@@ -512,6 +513,7 @@ public class UserData : Singleton<UserData> {
 			BasicData.NewQuest++;
 		}
 		SaveBasic();
+		MainHeaderManager.ReloadData();
 	}
 
 	// The town's quest label: the held quest of the highest Pri

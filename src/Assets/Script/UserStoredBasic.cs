@@ -25,6 +25,7 @@ public class UserStoredBasic : StoredData {
 	public double Gold;
 	public double Gem;
 	public double PurchasedGem;
+	public double UsedPurchasedGem;
 	public double Fame;
 	public int ArousalStone;
 	public int CraftStar;

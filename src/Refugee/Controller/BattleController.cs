@@ -1043,6 +1043,7 @@ public class BattleController : Singleton<BattleController> {
 			};
 
 			rew.RewardValue = MasteryRewardRatedValue(30);
+			UserData.Instance.GainGold(rew.RewardValue);
 			rew.ThisReward = SelectionCard.REWARD_TYPE.GOLD;
 			list.Add(rew);
 

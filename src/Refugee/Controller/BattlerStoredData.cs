@@ -10,6 +10,7 @@ public class BattlerStoredData : StoredData {
 	public double MaxPP;
 	public string EnemyID;
 	public bool IsElite;
+	public double DamageRate = 1;
 	public List<StoredCardData> PileCards = new List<StoredCardData>();
 	public List<StoredCardData> HandCards = new List<StoredCardData>();
 	public List<StoredCardData> DisCards = new List<StoredCardData>();

@@ -17,7 +17,7 @@ public class BattlerData : MonoBehaviour
 	public EnemyMaster ThisEnemy { get { return EnemyMaster.GetByID(BasicData.EnemyID); } }
 	public bool IsEnemy;
 	public bool IsElite { get { return BasicData.IsElite; } }
-	public double DamageRate = 1;
+	public double DamageRate { get { return BasicData.DamageRate; } set { BasicData.DamageRate = value; } }
 
 	public double HP {
 		get { return BasicData.HP; }

@@ -46,6 +46,7 @@ public class TitleController : MonoBehaviour {
 
     public void ClickTransferDevice()
     {
+        Application.LoadLevelAdditiveAsync("transport");
         Destroy(gameObject);
     }
 

@@ -39,6 +39,7 @@ public class DialogPanel : Singleton<DialogPanel> {
 	public static void OpenToast(string body) {
 		Text lbl = Instance.LblToast;
 		lbl.text = body;
+		Debug.Log("[toast] " + body);
 		AsyncManager.AddDelayedAction(TOAST_TIME, () => {
 			if (lbl.text == body) {
 				lbl.text = string.Empty;

@@ -476,6 +476,7 @@ public class CardList : GridPanelBase
             {
                 AudioManager.PlaySE("gold");
                 BulkCards.ForEach(cd => cd.Sold = true);
+                UserData.Instance.CardData.PossCards = UserData.Instance.CardData.PossCards.Where(cd => !cd.Sold).ToList();
                 UserData.Instance.ApplyTempCurrency();
 
                 // GridListからはずす
@@ -562,11 +563,13 @@ public class CardList : GridPanelBase
                 if (!UserData.Instance.EnoughGem(100))
                 {
                     DialogPanel.OpenToast(LangManager.GetString("TEXT_COST_LACK_GEM"));
+                    UserData.Instance.ResetTempCurrency();
                     return;
                 }
                 if (!UserData.Instance.EnoughFame(100))
                 {
                     DialogPanel.OpenToast(LangManager.GetString("TEXT_COST_LACK_FAME"));
+                    UserData.Instance.ResetTempCurrency();
                     return;
                 }
 

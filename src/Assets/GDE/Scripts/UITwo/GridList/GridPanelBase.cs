@@ -11,7 +11,8 @@ public class GridPanelBase : MonoBehaviour {
 	public GameObject RowPrefab;
 	public List<RowDataBase> DataList = new List<RowDataBase>();
 
-	// Replaces the rows with one per item (the list is kept as it is: DeckList passes DataList itself)
+	// Replaces the rows with one per item (the list is kept as it is: DeckList passes DataList itself),
+	// then takes down the loading panel that the callers open before it (the battle's deck view and pick dialog)
 	public void SetData(List<RowDataBase> list) {
 		DataList = list;
 		GOHelper.RemoveAllChildren(GridList);
@@ -19,6 +20,7 @@ public class GridPanelBase : MonoBehaviour {
 			AddNewRow(data);
 		}
 		AfterSetData();
+		LoadingPanel.Close();
 	}
 
 	public GameObject AddNewRow(RowDataBase data, GameObject prefab = null) {

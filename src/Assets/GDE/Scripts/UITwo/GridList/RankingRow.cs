@@ -24,6 +24,9 @@ public class RankingRow : GridRowBase {
 	}
 
 	public override void SetData(RowDataBase Row) {
+		ThisData = Row as RankingRowData;
+		LblRank.text = ThisData.rank.ToString();
+		LblNames.text = (Row as ParseUserManager.RankingData).name;
 	}
 	
 	private void SetDataFriend() {

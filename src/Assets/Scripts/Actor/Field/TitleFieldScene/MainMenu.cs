@@ -244,6 +244,7 @@ public class MainMenu : MonoBehaviour
 	{
 		LoadingPanel.Open("Loading News...");
 		OpenNewsPanel();
+		LoadingPanel.Close();
 	}
 
 	private void SetMovieFadeFilmY(float y)

@@ -1,0 +1,231 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Play;
+
+// The battle, played as the program joins it: a run's start, resume, draft, turns and cards
+public class BattleTests {
+
+	static BattleController BC => BattleController.Instance;
+	static BattlerData Me => BC.PlayerBattler;
+	static BattlerData Foe => BC.EnemyBattler;
+	static bool Ready => Find<BattleController>() && BC.Interactive;
+
+	// A new player's first battle, started from the title
+	static string FirstBattle() {
+		string folder = BootToTitle();
+		Press("TitleController.ClickStartGame", () => Ready);
+		return folder;
+	}
+
+	// The draw is random: the test names the card in this place of the hand
+	static StoredCardData InHand(string id, int place = 0) {
+		var card = Me.CardList.HandCards[place];
+		card.CardID = id;
+		return card;
+	}
+
+	static List<SelectionCard> Widgets(SelectionCard.CARD_TYPE type) {
+		return Host.Live(typeof(SelectionCard)).Cast<SelectionCard>().Where(s => s.ThisType == type && s.ThisCard != null && s.gameObject.activeInHierarchy).ToList();
+	}
+
+	// The button of the card's widget
+	static string Tap(StoredCardData card) {
+		return "SelectionCard#" + Host.Live(typeof(SelectionCard)).FindIndex(s => ((SelectionCard)s).ThisCard == card) + ".OnDecide";
+	}
+
+	// A returning player goes from the title to the dungeon gate
+	static void ToDungeonGate(string folder) {
+		ReturnToTown(folder);
+		Press("LevelLoader#1.DoAction", () => Find<DungeonPrepareManager>());
+	}
+
+	[Fact]
+	public void TitleStartsTheFirstBattle() {
+		FirstBattle();
+		var saved = StoredData.LoadData<UserStoredBasic>("UserStoredBasic");
+		Assert.True(saved.InBattle);
+		Assert.Equal(BC.BasicData.BattleSaveKey, saved.BattleSaveKey);
+		Assert.Equal(1, UserData.Instance.GetFreeFlg("FirstBattle"));
+		Assert.Equal(("D0000001", 1, 0), (BC.BasicData.DungeonID, BC.BasicData.CurrentFloor, BC.BasicData.ThisBattleTurn));
+		Assert.Equal(BC.BasicData.EnemyList[0], Foe.ThisEnemy.ID);
+		// Easy: the enemy has 3/4 of its HP; the player 20 HP and PP, and draws 5 of the deck's 10
+		Assert.Equal(System.Math.Round(Foe.ThisEnemy.HP * 0.75), Foe.HP);
+		Assert.Equal((20d, 20d, 5, 5), (Me.HP, Me.PP, Me.CardList.HandCards.Count, Me.CardList.PileCards.Count));
+		Assert.Equal(saved.CurrentDeckCards.Select(c => c.CardID).OrderBy(id => id), Me.CardList.TotalCardIDs().OrderBy(id => id));
+		Assert.Equal("Cave of Beginnings Easy 1F", Me.ThisParamCon.LblName.text);
+		Assert.Equal(5, Widgets(SelectionCard.CARD_TYPE.BATTLE_HAND).Count);
+	}
+
+	[Fact]
+	public void TownStartsARunAfterTheDungeonIntro() {
+		ToDungeonGate(BootToTown());
+		Host.Press("DungeonRow#0.ClickRow");
+		Host.Press("DifficultyRow#0.ClickRow");
+		Host.Press("DeckRow#0.ClickDeck");
+		Press("DungeonPrepareManager.StartAdventure", () => Find<BattleController>());
+		Assert.False(Find<MainMenu>());
+		Assert.True(BossAppearPanelManager.Instance.DSTarget.activeSelf);
+		Assert.Equal("Cave of Beginnings", BossAppearPanelManager.Instance.LblDungeonName.text);
+		Until(() => Ready);
+		Assert.False(BossAppearPanelManager.Instance.DSTarget.activeSelf);
+		Assert.Equal(("D0000001", 0), (BC.BasicData.DungeonID, BC.BasicData.Difficulty));
+		Assert.Equal(UserData.Instance.DeckData.Decks[0].Cards.Select(c => c.CardID).OrderBy(id => id), Me.CardList.TotalCardIDs().OrderBy(id => id));
+	}
+
+	[Fact]
+	public void SavedBattleGoesOnAfterARestart() {
+		string folder = FirstBattle();
+		Press(Tap(InHand("C0000008")), () => Ready);
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		var before = (BC.BasicData.ThisBattleTurn, Me.HP, Me.PP, Foe.ThisEnemy.ID, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.CardList.HandCards[0].TurnCount,
+			string.Join(",", Me.CardList.HandCards.Select(c => c.OpenKey)), Me.CardList.PileCards.Count);
+		Host.Quit();
+		// one finger on the screen at start asks to give the battle up; Cancel goes on with it
+		Scenes.Boot(folder);
+		Player.TouchCount = 1;
+		Until(DialogOpen);
+		Player.TouchCount = 0;
+		Press("DialogPanel.Cancel", () => Ready);
+		Assert.Equal(before, (BC.BasicData.ThisBattleTurn, Me.HP, Me.PP, Foe.ThisEnemy.ID, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.CardList.HandCards[0].TurnCount,
+			string.Join(",", Me.CardList.HandCards.Select(c => c.OpenKey)), Me.CardList.PileCards.Count));
+		Assert.Equal(5, Widgets(SelectionCard.CARD_TYPE.BATTLE_HAND).Count);
+		// the enemy still hits at the Easy rate: every floor-1 enemy's first action deals 2 (3 x 0.7, or 2 x 2 x 0.7)
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Assert.Equal(18d, Me.HP);
+	}
+
+	[Fact]
+	public void RogueDraftPicksTwentyCardsAndKeepsTen() {
+		string folder = BootToTown();
+		UserData.Instance.BasicData.ClearedDungeon.Add("D0000001");
+		UserData.Instance.SaveBasic();
+		ToDungeonGate(folder);
+		Host.Press("DungeonPrepareManager.ClickDungeonExtra 0");
+		Host.Press("DifficultyRow#0.ClickRow");
+		Press("DungeonPrepareManager.StartAdventure", () => Find<BattleController>() && BC.PickingCard);
+		Assert.Equal(("D0100001", 0), (BC.BasicData.DungeonID, BC.BasicData.CurrentFloor));
+		Assert.Empty(Me.CardList.TotalCards());
+		var picked = new List<StoredCardData>();
+		for (int i = 0; i < 20; i++) {
+			var offer = Widgets(SelectionCard.CARD_TYPE.PICK_CARD);
+			Assert.Equal(5, offer.Count);
+			picked.Add(offer[i % 5].ThisCard);
+			Host.Press(Tap(picked[i]));
+			Player.Frame();
+		}
+		Assert.Equal(picked.OrderBy(c => c.OpenKey), Me.CardList.TotalCards().OrderBy(c => c.OpenKey));
+		// the draft panel: the tapped cards are dropped; it closes only with 10 kept
+		var draft = Widgets(SelectionCard.CARD_TYPE.DRAFT);
+		Assert.Equal(20, draft.Count);
+		var dropped = draft.Take(10).Select(s => s.ThisCard).ToList();
+		dropped.Skip(1).ToList().ForEach(c => Host.Press(Tap(c)));
+		Assert.Equal("<color=#F00>11</color>/10", BattlePickDeckManager.Instance.LblNum.text);
+		Host.Press("BattlePickDeckManager.ClosePanel");
+		Assert.True(BattlePickDeckManager.Instance.Target.activeSelf);
+		Host.Press(Tap(dropped[0]));
+		Press("BattlePickDeckManager.ClosePanel", () => Ready);
+		Assert.Equal(1, BC.BasicData.CurrentFloor);
+		Assert.Equal(picked.Except(dropped).OrderBy(c => c.OpenKey), Me.CardList.TotalCards().OrderBy(c => c.OpenKey));
+		Assert.Equal(5, Me.CardList.HandCards.Count);
+	}
+
+	[Fact]
+	public void TurnStartDrawsAndACurseCardPlaysItself() {
+		FirstBattle();
+		Press(Tap(InHand("C0000001")), () => Ready);
+		var curse = StoredCardData.NewInstance("C0000035");
+		Me.CardList.PileCards.Insert(0, curse);
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		// the turn end drew the one card missing from the hand, the curse, and it played by itself (1 damage to the player)
+		Assert.Equal(1, BC.BasicData.ThisBattleTurn);
+		Assert.Equal(19d, Me.HP);
+		Assert.Contains(curse, Me.CardList.DisCards);
+		Assert.Equal((4, 5), (Me.CardList.HandCards.Count, Me.CardList.PileCards.Count));
+	}
+
+	[Fact]
+	public void PlayedCardPaysItsCostAndItsEffectsApply() {
+		FirstBattle();
+		double foeHP = Foe.HP;
+		var dart = InHand("C0000008");
+		Press(Tap(dart), () => Ready && Me.CardList.DisCards.Contains(dart));
+		// Poison Dart: 2 PP, 1 damage, Poison 2 for 3 turns on the enemy
+		Assert.Equal((18d, foeHP - 1, 2d, 3d), (Me.PP, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.AilmentList.LastTurn("Poison")));
+		Assert.Equal(4, Me.CardList.HandCards.Count);
+		Assert.Equal("18/20", Me.ThisParamCon.LblPP.text);
+	}
+
+	[Fact]
+	public void CardsAreRefusedTrashedOrPaidInHPByTheirRules() {
+		FirstBattle();
+		// not enough PP: refused with its message
+		Me.PP = 1;
+		var slash = InHand("C0000001");
+		Host.Press(Tap(slash));
+		Player.RunFor(1);
+		Assert.Equal(LangManager.GetString("TEXT_BATTLE_NO_PP"), DialogPanel.Instance.LblToast.text);
+		Assert.Contains(slash, Me.CardList.HandCards);
+		Assert.Equal((1d, 0), (Me.PP, BC.BasicData.TotalPlayed));
+		Assert.True(Ready);
+		// Riskblood pays the cost in HP
+		Me.AilmentList.AddTemp(BattlerAilmentData.NewInstance("Riskblood", 2, 1));
+		Press(Tap(slash), () => Ready && Me.CardList.DisCards.Contains(slash));
+		Assert.Equal((18d, 1d), (Me.HP, Me.PP));
+		// a once-only card leaves the deck
+		Me.PP = 20;
+		var epiphany = InHand("C0000032");
+		Press(Tap(epiphany), () => Ready && !Me.CardList.HandCards.Contains(epiphany));
+		Assert.DoesNotContain(epiphany, Me.CardList.TotalCards());
+		Assert.True(Me.AilmentList.Is("Repeat"));
+	}
+
+	[Fact]
+	public void PrePlayQueuesTheNextCardAndTheTurnEnd() {
+		FirstBattle();
+		var cards = new[] { "C0000001", "C0000002", "C0000003", "C0000009" }.Select((id, i) => InHand(id, i)).ToList();
+		// without the option a tap while a card plays is lost
+		Host.Press(Tap(cards[0]));
+		Host.Press(Tap(cards[1]));
+		Until(() => Ready);
+		Assert.Contains(cards[1], Me.CardList.HandCards);
+		Host.Press("BattleController.OpenConfig");
+		Host.Press("ConfigPanel.ChangeBattlePreplay true");
+		Host.Press("ConfigPanel.CloseDialog");
+		Host.Press(Tap(cards[1]));
+		Host.Press(Tap(cards[2]));
+		Assert.Equal("Next Use: First Aid", NextActionLabelManager.Instance.LblLabel.text);
+		Until(() => Ready);
+		Assert.Contains(cards[2], Me.CardList.DisCards);
+		Assert.False(NextActionLabelManager.Instance.gameObject.activeSelf);
+		// the turn end waits for the card too
+		Host.Press(Tap(cards[3]));
+		Host.Press("BattleController.FinishPlayerTurn");
+		Assert.True(BC.PreparedTurnEnd);
+		Until(() => Ready);
+		Assert.Contains(cards[3], Me.CardList.DisCards);
+		Assert.Equal(1, BC.BasicData.ThisBattleTurn);
+	}
+
+	[Fact]
+	public void TurnEndLetsTheDueEnemyActionsRunAndTicksAilments() {
+		FirstBattle();
+		// floor 1 on Easy: the enemy has one action, due in 2 turns
+		var act = Foe.CardList.HandCards.Single();
+		Assert.Equal((2, 2), (act.TurnCount, act.DefaultCount));
+		Press(Tap(InHand("C0000008")), () => Ready);
+		double foeHP = Foe.HP;
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		// the poison ticks, the player gets PP back and draws up to 5
+		Assert.Equal((1, foeHP - 2, 2d), (act.TurnCount, Foe.HP, Foe.AilmentList.LastTurn("Poison")));
+		Assert.Equal((20d, 20d, 5), (Me.HP, Me.PP, Me.CardList.HandCards.Count));
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Assert.Equal(2, act.TurnCount);
+		Assert.Equal(18d, Me.HP);
+		Assert.Equal("18/20", Me.ThisParamCon.LblHP.text);
+		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Assert.Equal((foeHP - 6, false), (Foe.HP, Foe.AilmentList.Is("Poison")));
+		Assert.Equal((3, 1), (BC.BasicData.ThisBattleTurn, act.TurnCount));
+	}
+}
