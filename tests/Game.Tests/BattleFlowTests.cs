@@ -8,9 +8,6 @@ using static Play;
 // The battle's floors and its end, played as the program joins it: ambush, pick, boss, result, retire, views, autosave
 public class BattleFlowTests {
 
-	static BattleController BC => BattleController.Instance;
-	static BattlerData Me => BC.PlayerBattler;
-	static BattlerData Foe => BC.EnemyBattler;
 	static bool ResultOpen() => BattleResultPanel.Instance.Dialog.activeSelf;
 
 	static List<string> Texts<T>(System.Func<T, Text> label) where T : Component {

@@ -6,9 +6,6 @@ using static Play;
 // The battle's rules, as a battle started in the host's battle scene runs them: cards played from the hand, turns ended
 public class BattleRuleTests {
 
-	static BattleController BC => BattleController.Instance;
-	static BattlerData Me => BC.PlayerBattler;
-	static BattlerData Foe => BC.EnemyBattler;
 
 	// A card dealt into the hand and played, with PP to pay for it
 	static void PlayCard(string id) {

@@ -7,32 +7,8 @@ using static Play;
 // The battle, played as the program joins it: a run's start, resume, draft, turns and cards
 public class BattleTests {
 
-	static BattleController BC => BattleController.Instance;
-	static BattlerData Me => BC.PlayerBattler;
-	static BattlerData Foe => BC.EnemyBattler;
-	static bool Ready => Find<BattleController>() && BC.Interactive;
-
-	// A new player's first battle, started from the title
-	static string FirstBattle() {
-		string folder = BootToTitle();
-		Press("TitleController.ClickStartGame", () => Ready);
-		return folder;
-	}
-
-	// The draw is random: the test names the card in this place of the hand
-	static StoredCardData InHand(string id, int place = 0) {
-		var card = Me.CardList.HandCards[place];
-		card.CardID = id;
-		return card;
-	}
-
 	static List<SelectionCard> Widgets(SelectionCard.CARD_TYPE type) {
 		return Host.Live(typeof(SelectionCard)).Cast<SelectionCard>().Where(s => s.ThisType == type && s.ThisCard != null && s.gameObject.activeInHierarchy).ToList();
-	}
-
-	// The button of the card's widget
-	static string Tap(StoredCardData card) {
-		return "SelectionCard#" + Host.Live(typeof(SelectionCard)).FindIndex(s => ((SelectionCard)s).ThisCard == card) + ".OnDecide";
 	}
 
 	// A returning player goes from the title to the dungeon gate
@@ -43,7 +19,7 @@ public class BattleTests {
 
 	[Fact]
 	public void TitleStartsTheFirstBattle() {
-		FirstBattle();
+		StartBattle();
 		var saved = StoredData.LoadData<UserStoredBasic>("UserStoredBasic");
 		Assert.True(saved.InBattle);
 		Assert.Equal(BC.BasicData.BattleSaveKey, saved.BattleSaveKey);
@@ -68,7 +44,7 @@ public class BattleTests {
 		Assert.False(Find<MainMenu>());
 		Assert.True(BossAppearPanelManager.Instance.DSTarget.activeSelf);
 		Assert.Equal("Cave of Beginnings", BossAppearPanelManager.Instance.LblDungeonName.text);
-		Until(() => Ready);
+		Until(BattleReady);
 		Assert.False(BossAppearPanelManager.Instance.DSTarget.activeSelf);
 		Assert.Equal(("D0000001", 0), (BC.BasicData.DungeonID, BC.BasicData.Difficulty));
 		Assert.Equal(UserData.Instance.DeckData.Decks[0].Cards.Select(c => c.CardID).OrderBy(id => id), Me.CardList.TotalCardIDs().OrderBy(id => id));
@@ -76,9 +52,9 @@ public class BattleTests {
 
 	[Fact]
 	public void SavedBattleGoesOnAfterARestart() {
-		string folder = FirstBattle();
-		Press(Tap(InHand("C0000008")), () => Ready);
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		string folder = StartBattle();
+		Press(Tap(InHand("C0000008")), BattleReady);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		var before = (BC.BasicData.ThisBattleTurn, Me.HP, Me.PP, Foe.ThisEnemy.ID, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.CardList.HandCards[0].TurnCount,
 			string.Join(",", Me.CardList.HandCards.Select(c => c.OpenKey)), Me.CardList.PileCards.Count);
 		Host.Quit();
@@ -87,12 +63,12 @@ public class BattleTests {
 		Player.TouchCount = 1;
 		Until(DialogOpen);
 		Player.TouchCount = 0;
-		Press("DialogPanel.Cancel", () => Ready);
+		Press("DialogPanel.Cancel", BattleReady);
 		Assert.Equal(before, (BC.BasicData.ThisBattleTurn, Me.HP, Me.PP, Foe.ThisEnemy.ID, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.CardList.HandCards[0].TurnCount,
 			string.Join(",", Me.CardList.HandCards.Select(c => c.OpenKey)), Me.CardList.PileCards.Count));
 		Assert.Equal(5, Widgets(SelectionCard.CARD_TYPE.BATTLE_HAND).Count);
 		// the enemy still hits at the Easy rate: every floor-1 enemy's first action deals 2 (3 x 0.7, or 2 x 2 x 0.7)
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Assert.Equal(18d, Me.HP);
 	}
 
@@ -125,7 +101,7 @@ public class BattleTests {
 		Host.Press("BattlePickDeckManager.ClosePanel");
 		Assert.True(BattlePickDeckManager.Instance.Target.activeSelf);
 		Host.Press(Tap(dropped[0]));
-		Press("BattlePickDeckManager.ClosePanel", () => Ready);
+		Press("BattlePickDeckManager.ClosePanel", BattleReady);
 		Assert.Equal(1, BC.BasicData.CurrentFloor);
 		Assert.Equal(picked.Except(dropped).OrderBy(c => c.OpenKey), Me.CardList.TotalCards().OrderBy(c => c.OpenKey));
 		Assert.Equal(5, Me.CardList.HandCards.Count);
@@ -133,11 +109,11 @@ public class BattleTests {
 
 	[Fact]
 	public void TurnStartDrawsAndACurseCardPlaysItself() {
-		FirstBattle();
-		Press(Tap(InHand("C0000001")), () => Ready);
+		StartBattle();
+		Press(Tap(InHand("C0000001")), BattleReady);
 		var curse = StoredCardData.NewInstance("C0000035");
 		Me.CardList.PileCards.Insert(0, curse);
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		// the turn end drew the one card missing from the hand, the curse, and it played by itself (1 damage to the player)
 		Assert.Equal(1, BC.BasicData.ThisBattleTurn);
 		Assert.Equal(19d, Me.HP);
@@ -147,10 +123,10 @@ public class BattleTests {
 
 	[Fact]
 	public void PlayedCardPaysItsCostAndItsEffectsApply() {
-		FirstBattle();
+		StartBattle();
 		double foeHP = Foe.HP;
 		var dart = InHand("C0000008");
-		Press(Tap(dart), () => Ready && Me.CardList.DisCards.Contains(dart));
+		Press(Tap(dart), () => BattleReady() && Me.CardList.DisCards.Contains(dart));
 		// Poison Dart: 2 PP, 1 damage, Poison 2 for 3 turns on the enemy
 		Assert.Equal((18d, foeHP - 1, 2d, 3d), (Me.PP, Foe.HP, Foe.AilmentList.Has("Poison"), Foe.AilmentList.LastTurn("Poison")));
 		Assert.Equal(4, Me.CardList.HandCards.Count);
@@ -159,7 +135,7 @@ public class BattleTests {
 
 	[Fact]
 	public void CardsAreRefusedTrashedOrPaidInHPByTheirRules() {
-		FirstBattle();
+		StartBattle();
 		// not enough PP: refused with its message
 		Me.PP = 1;
 		var slash = InHand("C0000001");
@@ -168,27 +144,27 @@ public class BattleTests {
 		Assert.Equal(LangManager.GetString("TEXT_BATTLE_NO_PP"), DialogPanel.Instance.LblToast.text);
 		Assert.Contains(slash, Me.CardList.HandCards);
 		Assert.Equal((1d, 0), (Me.PP, BC.BasicData.TotalPlayed));
-		Assert.True(Ready);
+		Assert.True(BattleReady());
 		// Riskblood pays the cost in HP
 		Me.AilmentList.AddTemp(BattlerAilmentData.NewInstance("Riskblood", 2, 1));
-		Press(Tap(slash), () => Ready && Me.CardList.DisCards.Contains(slash));
+		Press(Tap(slash), () => BattleReady() && Me.CardList.DisCards.Contains(slash));
 		Assert.Equal((18d, 1d), (Me.HP, Me.PP));
 		// a once-only card leaves the deck
 		Me.PP = 20;
 		var epiphany = InHand("C0000032");
-		Press(Tap(epiphany), () => Ready && !Me.CardList.HandCards.Contains(epiphany));
+		Press(Tap(epiphany), () => BattleReady() && !Me.CardList.HandCards.Contains(epiphany));
 		Assert.DoesNotContain(epiphany, Me.CardList.TotalCards());
 		Assert.True(Me.AilmentList.Is("Repeat"));
 	}
 
 	[Fact]
 	public void PrePlayQueuesTheNextCardAndTheTurnEnd() {
-		FirstBattle();
+		StartBattle();
 		var cards = new[] { "C0000001", "C0000002", "C0000003", "C0000009" }.Select((id, i) => InHand(id, i)).ToList();
 		// without the option a tap while a card plays is lost
 		Host.Press(Tap(cards[0]));
 		Host.Press(Tap(cards[1]));
-		Until(() => Ready);
+		Until(BattleReady);
 		Assert.Contains(cards[1], Me.CardList.HandCards);
 		Host.Press("BattleController.OpenConfig");
 		Host.Press("ConfigPanel.ChangeBattlePreplay true");
@@ -196,35 +172,35 @@ public class BattleTests {
 		Host.Press(Tap(cards[1]));
 		Host.Press(Tap(cards[2]));
 		Assert.Equal("Next Use: First Aid", NextActionLabelManager.Instance.LblLabel.text);
-		Until(() => Ready);
+		Until(BattleReady);
 		Assert.Contains(cards[2], Me.CardList.DisCards);
 		Assert.False(NextActionLabelManager.Instance.gameObject.activeSelf);
 		// the turn end waits for the card too
 		Host.Press(Tap(cards[3]));
 		Host.Press("BattleController.FinishPlayerTurn");
 		Assert.True(BC.PreparedTurnEnd);
-		Until(() => Ready);
+		Until(BattleReady);
 		Assert.Contains(cards[3], Me.CardList.DisCards);
 		Assert.Equal(1, BC.BasicData.ThisBattleTurn);
 	}
 
 	[Fact]
 	public void TurnEndLetsTheDueEnemyActionsRunAndTicksAilments() {
-		FirstBattle();
+		StartBattle();
 		// floor 1 on Easy: the enemy has one action, due in 2 turns
 		var act = Foe.CardList.HandCards.Single();
 		Assert.Equal((2, 2), (act.TurnCount, act.DefaultCount));
-		Press(Tap(InHand("C0000008")), () => Ready);
+		Press(Tap(InHand("C0000008")), BattleReady);
 		double foeHP = Foe.HP;
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		// the poison ticks, the player gets PP back and draws up to 5
 		Assert.Equal((1, foeHP - 2, 2d), (act.TurnCount, Foe.HP, Foe.AilmentList.LastTurn("Poison")));
 		Assert.Equal((20d, 20d, 5), (Me.HP, Me.PP, Me.CardList.HandCards.Count));
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Assert.Equal(2, act.TurnCount);
 		Assert.Equal(18d, Me.HP);
 		Assert.Equal("18/20", Me.ThisParamCon.LblHP.text);
-		Press("BattleController.FinishPlayerTurn", () => Ready);
+		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Assert.Equal((foeHP - 6, false), (Foe.HP, Foe.AilmentList.Is("Poison")));
 		Assert.Equal((3, 1), (BC.BasicData.ThisBattleTurn, act.TurnCount));
 	}

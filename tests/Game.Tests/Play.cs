@@ -9,6 +9,13 @@ using Xunit;
 // Plays the game as the program joins it: the host's scenes, frames and button presses
 public static class Play {
 
+	public static BattleController BC => BattleController.Instance;
+	public static BattlerData Me => BC.PlayerBattler;
+	public static BattlerData Foe => BC.EnemyBattler;
+	public static UserStoredBasic Basic => UserData.Instance.BasicData;
+	public static string Body => DialogPanel.Instance.LblBody.text;
+	public static string Toast => DialogPanel.Instance.LblToast.text;
+
 	public static string NewFolder() {
 		return Path.Combine(Path.GetTempPath(), "dungeon-deck-test-" + Guid.NewGuid().ToString("N"));
 	}
@@ -85,7 +92,7 @@ public static class Play {
 
 	// The draw is random: the test names the card in this place of the hand
 	public static StoredCardData InHand(string id, int place = 0) {
-		var card = BattleController.Instance.PlayerBattler.CardList.HandCards[place];
+		var card = Me.CardList.HandCards[place];
 		card.CardID = id;
 		return card;
 	}

@@ -10,8 +10,6 @@ using static Play;
 public class StartupTests {
 
 	static string Loading => LoadingPanel.Instance.gameObject.activeSelf ? LoadingPanel.Instance.LblMessage.text : null;
-	static string Body => DialogPanel.Instance.LblBody.text;
-	static UserStoredBasic Basic => UserData.Instance.BasicData;
 
 	// What the log says (URLs opened, sounds played) in the second after a button press
 	static string Heard(string button) {

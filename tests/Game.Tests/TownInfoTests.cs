@@ -8,7 +8,6 @@ using static Play;
 // What the town shows, played as the program joins it: badges, hover help, the avatar, the league result, sharing, the ranking board
 public class TownInfoTests {
 
-	static UserStoredBasic Basic => UserData.Instance.BasicData;
 	static DescPanel Desc => DescPanel.Instance;
 	static NewsManager News => MainMenu.instance.News;
 

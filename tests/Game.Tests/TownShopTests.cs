@@ -7,10 +7,7 @@ using static Play;
 // The town's shops and services, played as the program joins them: packs, crafts, gifts, quests, the bar, expeditions
 public class TownShopTests {
 
-	static UserStoredBasic Basic => UserData.Instance.BasicData;
 	static List<StoredCardData> Cards => UserData.Instance.CardData.PossCards;
-	static string Body => DialogPanel.Instance.LblBody.text;
-	static string Toast => DialogPanel.Instance.LblToast.text;
 	static bool Rewards => RewardListManager.Instance.Target.gameObject.activeSelf;
 	static string Header => string.Join(" ", new[] { H.LblGold, H.LblGem, H.LblFame, H.LblSoul }.Select(l => l.text));
 	static MainHeaderManager H => Object.FindObjectOfType<MainHeaderManager>();

@@ -10,11 +10,8 @@ using static Play;
 public class TownTests {
 
 	static UserData U => UserData.Instance;
-	static UserStoredBasic Basic => U.BasicData;
 	static List<StoredCardData> Owned => U.CardData.PossCards;
 	static DungeonPrepareManager Gate => DungeonPrepareManager.Instance;
-	static string Body => DialogPanel.Instance.LblBody.text;
-	static string Toast => DialogPanel.Instance.LblToast.text;
 	static bool Loading => LoadingPanel.Instance.gameObject.activeSelf;
 
 	static string Text(string key) {
