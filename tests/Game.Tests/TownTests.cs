@@ -356,13 +356,15 @@ public class TownTests {
 	public void TheGateRefusesAShortDeckTooManyCopiesForbiddenRaritiesAndAFullCardBox() {
 		BootToLoadedTown();
 		Own(4, "C0000011");
-		Own(1, "C0000014");
+		Own(1, "C0000020");
 		var decks = U.DeckData.Decks;
 		decks.Add(StoredDeckSet.NewInstance("Short", Owned.Take(3).ToList()));
 		decks.Add(StoredDeckSet.NewInstance("Copies", Owned.Skip(10).Take(4).ToList()));
 		decks.Add(StoredDeckSet.NewInstance("Mixed", Owned.Take(9).Concat(Owned.Skip(14)).ToList()));
-		DungeonMaster.GetByID("D0000001").Master.Data["ExtraData"] = "[\"Rarity1Below\"]";
+		// Misty Woods takes no card of 3 stars or more
+		Basic.AvailableDungeons.Add("D0000002");
 		ToGate();
+		Choose(Rows<DungeonRow>(Gate.Dungeons)[1], () => Gate.ThisDungeon.ID == "D0000002" && Gate.DiffPanel.activeSelf);
 		Choose(Rows<DifficultyRow>(Gate.Diffs)[0], () => Rows<DeckRow>(Gate.Decks).Length == 4);
 		var rows = Rows<DeckRow>(Gate.Decks);
 		Choose(rows[1], () => Gate.LblDeck.text == "Short");

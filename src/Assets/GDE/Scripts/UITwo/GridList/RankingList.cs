@@ -13,9 +13,6 @@ public class RankingList : GridPanelBase {
 
     public void ResetList(int Category, string SelectedKey = "") {
         LoadingPanel.Open(string.Empty);
-        ParseUserManager.GetRanking(Category, SelectedKey, (rows) => {
-            SetData(rows);
-            LoadingPanel.Close();
-        });
+        ParseUserManager.GetRanking(Category, SelectedKey, SetData);
 	}
 }
