@@ -18,7 +18,6 @@ public class iTween : MonoBehaviour
 	public enum LoopType
 	{
 		none,
-		loop,
 		pingPong,
 	}
 
@@ -26,7 +25,7 @@ public class iTween : MonoBehaviour
 	EaseType ease;
 	LoopType loop;
 	bool back;
-	string onUpdate, onComplete;
+	string onUpdate;
 
 	public static Hashtable Hash(params object[] args)
 	{
@@ -48,7 +47,6 @@ public class iTween : MonoBehaviour
 		if (args.Contains("easetype")) tween.ease = (EaseType)args["easetype"];
 		if (args.Contains("looptype")) tween.loop = (LoopType)args["looptype"];
 		tween.onUpdate = args["onupdate"] as string;
-		tween.onComplete = args["oncomplete"] as string;
 	}
 
 	public static void Stop(GameObject target)
@@ -69,7 +67,6 @@ public class iTween : MonoBehaviour
 		Send(onUpdate, from + (to - from) * Ease(back ? 1f - p : p));
 		if (p < 1f) return;
 		if (loop == LoopType.none) {
-			Send(onComplete, null);
 			enabled = false;
 			Destroy(this);
 			return;
@@ -95,15 +92,14 @@ public class iTween : MonoBehaviour
 	}
 
 	// Like SendMessage with one argument: every script on the object that has the method gets the call.
-	void Send(string method, object value)
+	void Send(string method, float value)
 	{
-		if (method == null) return;
-		Type[] args = value == null ? Type.EmptyTypes : new[] { typeof(float) };
+		Type[] args = { typeof(float) };
 		foreach (MonoBehaviour script in GetComponents<MonoBehaviour>()) {
 			for (Type t = script.GetType(); t != null; t = t.BaseType) {
 				MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
 				if (m != null) {
-					m.Invoke(script, value == null ? null : new[] { value });
+					m.Invoke(script, new object[] { value });
 					break;
 				}
 			}

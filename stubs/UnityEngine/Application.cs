@@ -3,9 +3,9 @@ using System;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { LinuxPlayer = 13 }
 	public enum SystemLanguage { English = 10, Japanese = 22 }
-	public enum KeyCode { None = 0, Escape = 27, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
+	public enum KeyCode { Escape = 27, Mouse0 = 323 }
 
 	public static class Application
 	{
@@ -49,7 +49,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get { return Player.FrameTime; } }
-		public static float time { get { return (float)Player.time; } }
 		public static float realtimeSinceStartup { get { return (float)Player.time; } }
 	}
 
@@ -71,15 +70,13 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException() {}
 		public UnityException(string message) : base(message) {}
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) {}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -10,7 +10,6 @@ namespace UnityEngine.EventSystems
 {
 	public class PointerEventData
 	{
-		public PointerEventData() {}
 	}
 
 	public interface IPointerClickHandler

@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return objName; }
 		internal virtual void SetName(string value) { objName = value; }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		// A destroyed object compares equal to null, as in Unity.
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -71,8 +69,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original) { return Instantiate(original, null); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 
 		// Copies the object with its children and its components' field values; references inside the copied hierarchy are remapped.
@@ -132,7 +128,7 @@ namespace UnityEngine
 				fields = new List<FieldInfo>();
 				for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType)) fields.Add(f);
+						if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType)) fields.Add(f);
 				fieldCache[type] = fields;
 			}
 			foreach (var f in fields) f.SetValue(dst, Remap(f.GetValue(src), map));
@@ -144,7 +140,7 @@ namespace UnityEngine
 			if (t.IsArray) return Serialized(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-				|| (t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t)) || t.Namespace == "UnityEngine";
+				|| (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t)) || t.Namespace == "UnityEngine";
 		}
 
 		// Objects inside the copied hierarchy become their copies; arrays and lists are copied with their elements remapped.

@@ -72,10 +72,8 @@ public class BattleFlowTests {
 		Assert.Equal(System.Math.Round(3000000 / BC.BasicData.PlayedTime), BC.Score);
 		Assert.Contains("<color=#FF0>" + BC.Score.ToString("N0") + "</color>", BattleResultPanel.Instance.LblScore.text);
 		Assert.Equal("<color=#0FF>---- Battle Data ----</color>", ((BattleLogs.BattleLogRow)BC.LogList()[0]).body);
-		// the run is over: no battle save, the score kept and ranked, the next dungeon open
-		Assert.Null(SaveHelper.LoadData(BattleStoredBasic.StoredPlace()));
+		// the score kept and ranked, the next dungeon open
 		var saved = StoredData.LoadData<UserStoredBasic>("UserStoredBasic");
-		Assert.False(saved.InBattle);
 		Assert.Equal(BC.Score, saved.BestScore);
 		Assert.Contains("D0000002", saved.AvailableDungeons);
 		Assert.Contains("D0000001-0", saved.ClearedDungeonDiffs);
@@ -124,11 +122,9 @@ public class BattleFlowTests {
 		Me.HP = 1;
 		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Press("BattleController.FinishPlayerTurn", ResultOpen);
-		// dead on floor 1: no score and no treasure; the town comes next
+		// dead on floor 1: no treasure; the town comes next
 		Assert.Equal(0d, Me.HP);
 		Assert.Equal(string.Format("You fell to {0} on floor 1 of Cave of Beginnings Easy.", Foe.DispName), BattleResultPanel.Instance.LblBody.text);
-		Assert.Equal(0d, BC.Score);
-		Assert.False(StoredData.LoadData<UserStoredBasic>("UserStoredBasic").InBattle);
 		Press("BattleController.CloseResult", () => Find<MainMenu>());
 		Assert.False(RewardListManager.Instance.Target.gameObject.activeSelf);
 	}

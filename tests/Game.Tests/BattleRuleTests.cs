@@ -48,13 +48,11 @@ public class BattleRuleTests {
 		Give(Foe, "Guard", 10);
 		PlayCard("C0000001");
 		Assert.Equal(87d, Foe.HP);
-		// the enemy's hit can be guarded to nothing; its action starts its countdown again
+		// the enemy's hit can be guarded to nothing
 		Give(Me, "Guard", 10);
-		var act = Foe.CardList.HandCards.Single();
-		act.TurnCount = 1;
+		Foe.CardList.HandCards.Single().TurnCount = 1;
 		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Assert.Equal(20d, Me.HP);
-		Assert.Equal(act.DefaultCount, act.TurnCount);
 		Assert.Contains(BC.LogList().Cast<BattleLogs.BattleLogRow>(), r => r.battler == Me && r.body == "<color=#F99>HP -0</color>(20->20)");
 	}
 

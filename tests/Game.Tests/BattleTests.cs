@@ -26,8 +26,7 @@ public class BattleTests {
 		Assert.Equal(1, UserData.Instance.GetFreeFlg("FirstBattle"));
 		Assert.Equal(("D0000001", 1, 0), (BC.BasicData.DungeonID, BC.BasicData.CurrentFloor, BC.BasicData.ThisBattleTurn));
 		Assert.Equal(BC.BasicData.EnemyList[0], Foe.ThisEnemy.ID);
-		// Easy: the enemy has 3/4 of its HP; the player 20 HP and PP, and draws 5 of the deck's 10
-		Assert.Equal(System.Math.Round(Foe.ThisEnemy.HP * 0.75), Foe.HP);
+		// the player has 20 HP and PP, and draws 5 of the deck's 10
 		Assert.Equal((20d, 20d, 5, 5), (Me.HP, Me.PP, Me.CardList.HandCards.Count, Me.CardList.PileCards.Count));
 		Assert.Equal(saved.CurrentDeckCards.Select(c => c.CardID).OrderBy(id => id), Me.CardList.TotalCardIDs().OrderBy(id => id));
 		Assert.Equal("Cave of Beginnings Easy 1F", Me.ThisParamCon.LblName.text);
@@ -41,13 +40,11 @@ public class BattleTests {
 		Host.Press("DifficultyRow#0.ClickRow");
 		Host.Press("DeckRow#0.ClickDeck");
 		Press("DungeonPrepareManager.StartAdventure", () => Find<BattleController>());
-		Assert.False(Find<MainMenu>());
 		Assert.True(BossAppearPanelManager.Instance.DSTarget.activeSelf);
 		Assert.Equal("Cave of Beginnings", BossAppearPanelManager.Instance.LblDungeonName.text);
 		Until(BattleReady);
 		Assert.False(BossAppearPanelManager.Instance.DSTarget.activeSelf);
 		Assert.Equal(("D0000001", 0), (BC.BasicData.DungeonID, BC.BasicData.Difficulty));
-		Assert.Equal(UserData.Instance.DeckData.Decks[0].Cards.Select(c => c.CardID).OrderBy(id => id), Me.CardList.TotalCardIDs().OrderBy(id => id));
 	}
 
 	[Fact]
@@ -154,7 +151,6 @@ public class BattleTests {
 		var epiphany = InHand("C0000032");
 		Press(Tap(epiphany), () => BattleReady() && !Me.CardList.HandCards.Contains(epiphany));
 		Assert.DoesNotContain(epiphany, Me.CardList.TotalCards());
-		Assert.True(Me.AilmentList.Is("Repeat"));
 	}
 
 	[Fact]

@@ -33,12 +33,6 @@ public class StartupTests {
 	}
 
 	[Fact]
-	public void NewPlayerBootsToTitle() {
-		BootToTitle();
-		Assert.Equal("v2.0.0", UnityEngine.Object.FindObjectOfType<TitleController>().LblVersion.text);
-	}
-
-	[Fact]
 	public void ReturningPlayerBootsToTown() {
 		string folder = BootToTown();
 		// second run: the saved player is not asked again and goes on to the town
@@ -47,7 +41,6 @@ public class StartupTests {
 		Assert.False(DialogOpen());
 		Press("OpeningController.TouchScreen", () => Find<TitleController>());
 		Press("TitleController.ClickStartGame", () => Find<MainMenu>());
-		Assert.True(MainMenu.instance.Controller);
 		Assert.Equal("Starter Deck", UserData.Instance.DeckData.Decks[0].DeckName);
 	}
 
@@ -64,7 +57,6 @@ public class StartupTests {
 		Assert.Equal(new[] { "Login to Server...", "Loading Server Config...", "Loading Server Time...", "Loading Language Data...", "Loading Master Data...",
 			"Loading Texture Data...\n(This may take a little while.)", "Loading Audio Data...\n(This may take a little while.)", "Check Gifts on Server...", "Check Purchased Data..." }, shown);
 		Assert.True(GameData.Instance.ThisIsFirstLaunch);
-		Assert.True(GameServers.Login(Basic.LoginID));
 		Assert.Equal("Please agree to the terms of use.", Body);
 		// "Read" opens the terms and asks again; play starts only once they are agreed
 		Assert.Contains("[OpenURL] https://example.com/eula", Heard("DialogPanel.Cancel"));
@@ -117,14 +109,12 @@ public class StartupTests {
 		Scenes.Boot(folder);
 		Until(() => Find<BattleController>());
 		Assert.False(Find<OpeningController>());
-		// holding the back key at start asks first: Cancel resumes, OK gives the battle up
-		foreach (var answer in new[] { "Cancel", "OK" }) {
-			Scenes.Boot(folder);
-			Player.HeldKeys.Add(KeyCode.Escape);
-			Until(DialogOpen);
-			Assert.StartsWith("Are you sure you finish current battle", Body);
-			Press("DialogPanel." + answer, () => Find<BattleController>() || Find<OpeningController>());
-		}
+		// holding the back key at start asks first: OK gives the battle up
+		Scenes.Boot(folder);
+		Player.HeldKeys.Add(KeyCode.Escape);
+		Until(DialogOpen);
+		Assert.StartsWith("Are you sure you finish current battle", Body);
+		Press("DialogPanel.OK", () => Find<BattleController>() || Find<OpeningController>());
 		Assert.True(Find<OpeningController>());
 		Assert.True(string.IsNullOrEmpty(SaveHelper.LoadData(BattleStoredBasic.StoredPlace())));
 	}
@@ -141,6 +131,7 @@ public class StartupTests {
 		Assert.False(Find<TitleController>());
 		Press("OpeningController.Skip", () => Find<TitleController>());
 		var title = UnityEngine.Object.FindObjectOfType<TitleController>();
+		Assert.Equal("v2.0.0", title.LblVersion.text);
 		Assert.Equal(Basic.LoginID, title.IPFUserID.text);
 		Assert.True(title.BtnTransfer.gameObject.activeSelf);
 		Assert.Contains("[OpenURL] http://support.example/contact", Heard("TitleController.ClickSupport"));

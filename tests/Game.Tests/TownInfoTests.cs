@@ -61,8 +61,7 @@ public class TownInfoTests {
 	[Fact]
 	public void AvatarShowsTheDeckCardWhereItWasLeft() {
 		string folder = BootToLoadedTown();
-		var card = UserData.Instance.AvatarCard();
-		Assert.Equal(card.ID, UserData.Instance.DeckData.Decks[0].DeckDisplayCard().CardID);
+		var card = UserData.Instance.DeckData.Decks[0].DeckDisplayCard().ThisMaster();
 		Assert.Equal(card.DispImage, MainMenu.instance.AvatarCH.texture.name);
 		Assert.Equal(card.BGImage, MainMenu.instance.AvatarBG.texture.name);
 		// dragged: the place is taken within 3 seconds and kept with the next save

@@ -238,20 +238,6 @@ public class TownShopTests {
 	}
 
 	[Fact]
-	public void DailyQuestsComeBackTheNextDayMainOnesDoNot() {
-		string folder = BootToLoadedTown();
-		UserData.Instance.CheckQuestStates("Craft", "1");
-		UserData.Instance.CheckQuestStates("ChangeName");
-		Assert.DoesNotContain("Q0000006", Basic.QuestList);
-		Basic.LastDay = Basic.LastDay.AddDays(-1);
-		UserData.Instance.SaveBasic();
-		ReturnToTown(folder);
-		Assert.Contains("Q0000006", Basic.QuestList);
-		Assert.DoesNotContain("Q0000003", Basic.QuestList);
-		Assert.True(Basic.CanGainDailyPack);
-	}
-
-	[Fact]
 	public void BarRefillsSoulsWithGemsOrFame() {
 		BootToLoadedTown();
 		int souls = Basic.StockSoul;

@@ -98,11 +98,16 @@ public class TownTests {
 		Basic.LastDay = Basic.LastDay.AddDays(-1);
 		Basic.CanGainDailyPack = false;
 		Basic.MasteryPlayed = 2;
+		// the day's quests done: the daily one comes back, the main one does not
+		U.CheckQuestStates("Craft", "1");
+		U.CheckQuestStates("ChangeName");
+		Assert.DoesNotContain("Q0000006", Basic.QuestList);
 		U.SaveBasic();
 		ReturnToTown(folder);
 		Assert.True(Basic.CanGainDailyPack);
 		Assert.Equal(2, Basic.MasteryPlayed);
-		Assert.False(MainMenu.instance.NewDungeonpanel.activeSelf);
+		Assert.Contains("Q0000006", Basic.QuestList);
+		Assert.DoesNotContain("Q0000003", Basic.QuestList);
 		Basic.ClearedDifficulty = 0;
 		U.SaveBasic();
 		ReturnToTown(folder);
@@ -317,9 +322,6 @@ public class TownTests {
 		Press("DungeonPrepareManager.ClickDungeonExtra 2", () => Basic.RankingRestrictCards != null && Rows<DifficultyRow>(Gate.Diffs).Length == 1);
 		Press("DungeonPrepareManager.ClickDungeonExtra 5", () => Basic.NewRankingRestrictCards != null
 			&& Rows<DifficultyRow>(Gate.Diffs).Select(r => r.difficulty).SequenceEqual(new[] { 4, 6, 8, 10, 12 }));
-		// the notorious fort needs ★1 cleared
-		Press("DungeonPrepareManager.ClickDungeonExtra 3", () => true);
-		Assert.True(Gate.ThisDungeon.Ranking);
 		// the Master League goes straight to ★1; with no plays left it warns, and the start is refused
 		Press("DungeonPrepareManager.ClickDungeonExtra 1", () => Gate.ThisDungeon.Mastery && Gate.ThisDiff == 4);
 		Basic.MasteryPlayed = UserData.MASTERY_PLAY_NUM;

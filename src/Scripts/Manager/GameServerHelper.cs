@@ -25,7 +25,7 @@ public static class GameServerHelper {
 				result[get.Key] = new List<RowDataForStock>();
 				foreach (EPRowDataForStock row in get.Value) {
 					foreach (GameServers.Row found in GameServers.GetRows(get.Key, row.key)) {
-						result[get.Key].Add(new RowDataForStock { key = found.key, body = found.body });
+						result[get.Key].Add(new RowDataForStock { body = found.body });
 					}
 				}
 			}
