@@ -102,14 +102,15 @@ public class TownTests {
 		U.CheckQuestStates("Craft", "1");
 		U.CheckQuestStates("ChangeName");
 		Assert.DoesNotContain("Q0000006", Basic.QuestList);
+		// a first clear too: the day's deal comes first, the new dungeons wait for the next visit
+		Basic.ClearedDifficulty = 0;
 		U.SaveBasic();
 		ReturnToTown(folder);
 		Assert.True(Basic.CanGainDailyPack);
 		Assert.Equal(2, Basic.MasteryPlayed);
 		Assert.Contains("Q0000006", Basic.QuestList);
 		Assert.DoesNotContain("Q0000003", Basic.QuestList);
-		Basic.ClearedDifficulty = 0;
-		U.SaveBasic();
+		Assert.False(MainMenu.instance.NewDungeonpanel.activeSelf);
 		ReturnToTown(folder);
 		Assert.True(MainMenu.instance.NewDungeonpanel.activeSelf);
 		ReturnToTown(folder);
@@ -322,6 +323,12 @@ public class TownTests {
 		Press("DungeonPrepareManager.ClickDungeonExtra 2", () => Basic.RankingRestrictCards != null && Rows<DifficultyRow>(Gate.Diffs).Length == 1);
 		Press("DungeonPrepareManager.ClickDungeonExtra 5", () => Basic.NewRankingRestrictCards != null
 			&& Rows<DifficultyRow>(Gate.Diffs).Select(r => r.difficulty).SequenceEqual(new[] { 4, 6, 8, 10, 12 }));
+		// the notorious fort opens once ★1 is cleared, at its own difficulty
+		Host.Press("DungeonPrepareManager.ClickDungeonExtra 3");
+		Assert.Empty(Rows<DungeonRow>(Gate.Diffs));
+		Basic.ClearedDifficulty = 4;
+		Press("DungeonPrepareManager.ClickDungeonExtra 3", () => Rows<DungeonRow>(Gate.Diffs).Length == 1);
+		Choose(Rows<DungeonRow>(Gate.Diffs)[0], () => Gate.ThisDungeon.Notorious && Gate.ThisDiff == 6);
 		// the Master League goes straight to ★1; with no plays left it warns, and the start is refused
 		Press("DungeonPrepareManager.ClickDungeonExtra 1", () => Gate.ThisDungeon.Mastery && Gate.ThisDiff == 4);
 		Basic.MasteryPlayed = UserData.MASTERY_PLAY_NUM;
