@@ -90,8 +90,8 @@ public class UserData : Singleton<UserData> {
 	public void AfterLoad() {
 		if (NewUser) {
 			NewUser = false;
-			// starter deck: the first rarity-1 cards of the master, in Order
-			var cards = Masters.GetByCond<CardMaster>(m => m.Rarity == 1 && !m.BadCard).Take((int)DECK_INCLUDE_CARD_MAX).Select(m => StoredCardData.NewInstance(m.ID)).ToList();
+			// starter deck: FirstCard copies of each card
+			var cards = Masters.GetByCond<CardMaster>(m => m.FirstCard > 0).SelectMany(m => Enumerable.Repeat(m.ID, (int)m.FirstCard)).Select(id => StoredCardData.NewInstance(id)).ToList();
 			CardData.PossCards.AddRange(cards);
 			BasicData.DictCards.AddRange(cards.Select(c => c.CardID));
 			DeckData.Decks.Add(StoredDeckSet.NewInstance("Starter Deck", cards.ToList()));
