@@ -77,54 +77,61 @@ public class BattleRuleTests {
 		Press("BattleController.FinishPlayerTurn", BattleReady);
 		Assert.False(Me.AilmentList.Is("Enpower"));
 		Assert.Empty(Me.ThisParamCon.Ailments[0].GetComponentsInChildren<AilmentIcon>());
-		// Resist stops one bad state and is used up; Immune stops them all
-		Give(Foe, "Resist", 1);
+		// Resist stops one bad state and is used up: in the Dark Cave each floor's enemy starts with Resist 1
+		StartBattle("D0000003");
 		PlayCard("C0000008");
 		Assert.Equal((false, false), (Foe.AilmentList.Is("Poison"), Foe.AilmentList.Is("Resist")));
 		PlayCard("C0000008");
 		Assert.Equal(2d, Foe.AilmentList.Has("Poison"));
-		Foe.AilmentList.AddPassive(BattlerAilmentData.NewInstance("Immune", 0, 1));
+		// Immune stops them all, before Resist is used: the Lich, the cave's last boss, is Immune
+		BC.BasicData.CurrentFloor = 14;
+		WinFloor();
+		Until(BattleReady);
 		PlayCard("C0000008");
-		Assert.Equal(2d, Foe.AilmentList.Has("Poison"));
+		PlayCard("C0000008");
+		Assert.Equal(("E0000202", false, true), (Foe.ThisEnemy.ID, Foe.AilmentList.Is("Poison"), Foe.AilmentList.Is("Resist")));
 	}
 
 	[Fact]
 	public void EnemyActionsCountDownActInOrderAndStartAgain() {
-		StartBattle(difficulty: 6);
-		// from difficulty 6 each countdown is one turn shorter (never below half)
+		// the notorious fort is played at difficulty 6; its floor-10 boss, the Spider Queen, has Venom Spit, Sweep and Bite every 2, 4 and 2 turns
+		StartBattle("D0500001", 6);
+		BC.BasicData.CurrentFloor = 9;
+		WinFloor();
+		Until(BattleReady);
+		Assert.Equal("E0000103", Foe.ThisEnemy.ID);
+		// from difficulty 6 each countdown is one turn shorter (never below half): Venom Spit and Bite are both due at once
 		var master = Foe.ThisEnemy.EnemyActionList(6, Foe.IsElite);
 		Assert.Equal(master.Select(a => Math.Max(1, (int)a["at"] - 1)), Foe.CardList.HandCards.Select(c => c.DefaultCount));
-		// Tackle every 3 turns and Bite every 2, both due in 2 turns
-		var tackle = StoredCardData.NewInstance("C0000103", false, 3);
-		var bite = StoredCardData.NewInstance("C0000101", false, 2);
-		tackle.TurnCount = 2;
-		Foe.CardList.HandCards.Clear();
-		Foe.CardList.HandCards.AddRange(new[] { tackle, bite });
-		Press("BattleController.FinishPlayerTurn", BattleReady);
-		Assert.Equal((1, 1, 20d), (tackle.TurnCount, bite.TurnCount, Me.HP));
+		Assert.Equal(new[] { 1, 3, 1 }, Foe.CardList.HandCards.Select(c => c.TurnCount));
 		Assert.True(Foe.IsActCaution());
 		Assert.StartsWith("<color=#F00><size=24>Caution!</size></color>", Foe.ThisParamCon.LblAction.text);
-		// both act, in their order, at the difficulty's rate (5 and 3 x 1.44), and count again from the start
+		// both act, in their order, at the difficulty's rate (1 and 3 x 1.44), then the Poison they left (2, and 1 by her Venom) ticks;
+		// they count again from the start while Sweep counts down
 		Press("BattleController.FinishPlayerTurn", BattleReady);
 		var played = BC.LogList().Cast<BattleLogs.BattleLogRow>().Where(r => r.battler == Foe && r.body.StartsWith("Played")).Select(r => r.body);
-		Assert.Equal(new[] { "Played Tackle", "Played Bite" }, played);
-		Assert.Equal(20d - 7 - 4, Me.HP);
-		Assert.Equal((3, 2), (tackle.TurnCount, bite.TurnCount));
-		Assert.False(Foe.IsActCaution());
+		Assert.Equal(new[] { "Played Venom Spit", "Played Bite" }, played);
+		Assert.Equal(20d - 1 - 4 - 3, Me.HP);
+		Assert.Equal(new[] { 1, 2, 1 }, Foe.CardList.HandCards.Select(c => c.TurnCount));
 	}
 
 	[Fact]
 	public void EnemyStrikesFirstWithIndarkUnlessVigilant() {
-		StartBattle();
-		Me.AilmentList.AddPassive(BattlerAilmentData.NewInstance("Indark", 0, 1));
+		// the Dark Cave keeps the player Indark
+		StartBattle("D0000003");
 		WinFloor();
 		Until(BattleReady);
 		// floor 2: the enemy's first action came before the player's turn (2 damage on Easy)
 		Assert.Equal((2, 1, 18d), (BC.BasicData.CurrentFloor, BC.BasicData.ThisBattleTurn, Me.HP));
-		Me.AilmentList.AddPassive(BattlerAilmentData.NewInstance("Vigilance", 0, 1));
+		// a card awakened with Vigilance in the deck keeps the player from the ambush
+		BootToTitle();
+		var card = UserData.Instance.DeckData.Decks[0].Cards[0];
+		(card.Awaken, card.AwakeID, card.AwakenLevel) = (true, "A0000008", 1);
+		BattleController.InitDungeonID = "D0000003";
+		Press("TitleController.ClickStartGame", BattleReady);
 		WinFloor();
 		Until(BattleReady);
-		Assert.Equal((3, 0, 18d), (BC.BasicData.CurrentFloor, BC.BasicData.ThisBattleTurn, Me.HP));
+		Assert.Equal((2, 0, 20d), (BC.BasicData.CurrentFloor, BC.BasicData.ThisBattleTurn, Me.HP));
 	}
 
 	[Fact]

@@ -142,8 +142,8 @@ public class BattleTests {
 		Assert.Contains(slash, Me.CardList.HandCards);
 		Assert.Equal((1d, 0), (Me.PP, BC.BasicData.TotalPlayed));
 		Assert.True(BattleReady());
-		// Riskblood pays the cost in HP
-		Me.AilmentList.AddTemp(BattlerAilmentData.NewInstance("Riskblood", 2, 1));
+		// Blood Pact (0 PP) brings Riskblood: the cost is paid in HP
+		Press(Tap(InHand("C0000036", 1)), BattleReady);
 		Press(Tap(slash), () => BattleReady() && Me.CardList.DisCards.Contains(slash));
 		Assert.Equal((18d, 1d), (Me.HP, Me.PP));
 		// a once-only card leaves the deck

@@ -138,8 +138,8 @@ public class TownTests {
 		// closing the search shows every card again
 		Press(Name(box) + ".ToggleSearchPanel", () => Shown(box, 45));
 		var dict = Host.Live(typeof(CardList)).Cast<CardList>().Single(l => l.ListType == SelectionCard.CARD_TYPE.DICT);
-		Press(Name(dict) + ".SetActive True", () => Shown(dict, 34));
-		Assert.Equal("11/34", dict.LblNum.text);
+		Press(Name(dict) + ".SetActive True", () => Shown(dict, 35));
+		Assert.Equal("11/35", dict.LblNum.text);
 		Assert.Equal(Basic.DictCards.OrderBy(id => id), Rows<SelectionCard>(dict).Where(sc => !sc.IsBlank).Select(sc => sc.ThisCard.CardID));
 	}
 
