@@ -94,14 +94,10 @@ public class iTween : MonoBehaviour
 	// Like SendMessage with one argument: every script on the object that has the method gets the call.
 	void Send(string method, float value)
 	{
-		Type[] args = { typeof(float) };
 		foreach (MonoBehaviour script in GetComponents<MonoBehaviour>()) {
-			for (Type t = script.GetType(); t != null; t = t.BaseType) {
-				MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
-				if (m != null) {
-					m.Invoke(script, new object[] { value });
-					break;
-				}
+			MethodInfo m = FindMethod(script.GetType(), method, typeof(float));
+			if (m != null) {
+				m.Invoke(script, new object[] { value });
 			}
 		}
 	}

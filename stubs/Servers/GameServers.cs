@@ -63,10 +63,21 @@ public static class GameServers
 		get { return Path.Combine(Application.persistentDataPath, "servers.json"); }
 	}
 
+	static Store Load()
+	{
+		return File.Exists(FilePath) ? JsonMapper.ToObject<Store>(File.ReadAllText(FilePath)) : new Store();
+	}
+
+	// Runs a request that only reads the stored data: the file is left as it is.
+	static T Read<T>(Func<Store, T> request)
+	{
+		return request(Load());
+	}
+
 	// Runs one request against the stored data and keeps what it changed.
 	static T Use<T>(Func<Store, T> request)
 	{
-		Store store = File.Exists(FilePath) ? JsonMapper.ToObject<Store>(File.ReadAllText(FilePath)) : new Store();
+		Store store = Load();
 		T answer = request(store);
 		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(FilePath, JsonMapper.ToJson(store));
@@ -100,7 +111,7 @@ public static class GameServers
 
 	public static bool Login(string id)
 	{
-		return Use(s => id != null && s.Users.ContainsKey(id));
+		return Read(s => id != null && s.Users.ContainsKey(id));
 	}
 
 	public static bool SetName(string id, string name)
@@ -115,7 +126,7 @@ public static class GameServers
 
 	public static Dictionary<string, bool> GetConfig()
 	{
-		return Use(s => s.Config);
+		return Read(s => s.Config);
 	}
 
 	// Hands over the user's mails once: they leave the server.
@@ -141,7 +152,7 @@ public static class GameServers
 	// The user's purchased currency and the server's signature over "value:id"; -1 for an unknown user.
 	public static double GetPurchasedCurrency(string id, out string key)
 	{
-		User user = Use(s => id == null ? null : s.Users.GetValueOrDefault(id));
+		User user = Read(s => id == null ? null : s.Users.GetValueOrDefault(id));
 		key = null;
 		if (user == null) return -1;
 		using (ECDsa ecdsa = ECDsa.Create()) {
@@ -185,7 +196,7 @@ public static class GameServers
 	// 1 for the best score; 0 when the user has no score under the key.
 	public static int GetRank(string key, string id)
 	{
-		return Use(s => {
+		return Read(s => {
 			List<Score> scores = s.Rankings.GetValueOrDefault(key) ?? new List<Score>();
 			Score mine = scores.Find(r => r.User == id);
 			return mine == null ? 0 : 1 + scores.Count(r => r.Value > mine.Value);
@@ -195,7 +206,7 @@ public static class GameServers
 	// The best `count` scores under the key, best first, as (user name, score).
 	public static List<KeyValuePair<string, double>> GetBoard(string key, int count)
 	{
-		return Use(s => (s.Rankings.GetValueOrDefault(key) ?? new List<Score>())
+		return Read(s => (s.Rankings.GetValueOrDefault(key) ?? new List<Score>())
 			.OrderByDescending(r => r.Value).Take(count)
 			.Select(r => new KeyValuePair<string, double>(s.Users.ContainsKey(r.User) ? s.Users[r.User].Name : string.Empty, r.Value)).ToList());
 	}
@@ -203,7 +214,7 @@ public static class GameServers
 	// The cards barred from the ranking under the key; none unless the server holds a list.
 	public static List<string> GetRestrictCards(string key)
 	{
-		return Use(s => s.RestrictCards.GetValueOrDefault(key) ?? new List<string>());
+		return Read(s => s.RestrictCards.GetValueOrDefault(key) ?? new List<string>());
 	}
 
 	// Stock and score server: a row put under a key that a table already has replaces it.
@@ -220,6 +231,6 @@ public static class GameServers
 
 	public static List<Row> GetRows(string table, string key)
 	{
-		return Use(s => (s.Tables.GetValueOrDefault(table) ?? new List<Row>()).FindAll(r => r.key == key));
+		return Read(s => (s.Tables.GetValueOrDefault(table) ?? new List<Row>()).FindAll(r => r.key == key));
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): components, active state, a Transform.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -96,16 +95,12 @@ namespace UnityEngine
 			foreach (var child in tf.children) child.go.Collect(l, includeInactive);
 		}
 
-		static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
-
 		// Calls the named method (any visibility, no arguments) on every component.
 		public void SendMessage(string methodName)
 		{
 			bool found = false;
 			foreach (var c in components.ToArray()) {
-				var key = (c.GetType(), methodName);
-				if (!messageCache.TryGetValue(key, out var m))
-					messageCache[key] = m = MonoBehaviour.FindMethod(c.GetType(), methodName);
+				var m = MonoBehaviour.FindMethod(c.GetType(), methodName);
 				if (m == null) continue;
 				found = true;
 				MonoBehaviour.Invoke(c, m);

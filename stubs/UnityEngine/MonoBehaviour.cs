@@ -29,14 +29,20 @@ namespace UnityEngine
 				};
 		}
 
-		// A parameterless instance method of any visibility, looked up the class chain (below MonoBehaviour).
-		internal static MethodInfo FindMethod(Type t, string name)
+		static readonly Dictionary<(Type, string, Type), MethodInfo> methodCache = new Dictionary<(Type, string, Type), MethodInfo>();
+
+		// An instance method of any visibility, parameterless or taking one argument of the given type,
+		// looked up the class chain (below MonoBehaviour) once per class.
+		internal static MethodInfo FindMethod(Type type, string name, Type argType = null)
 		{
-			for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-				var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m != null) return m;
+			var key = (type, name, argType);
+			if (methodCache.TryGetValue(key, out var found)) return found;
+			var args = argType == null ? Type.EmptyTypes : new[] { argType };
+			for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+				found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
+				if (found != null) break;
 			}
-			return null;
+			return methodCache[key] = found;
 		}
 
 		// Calls a script method as Unity does: an exception is logged, an IEnumerator result runs as a coroutine.

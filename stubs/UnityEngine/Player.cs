@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		internal static int frameCount;
 		internal static double time;
-		internal static HashSet<KeyCode> lastKeys = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> lastKeys = new HashSet<KeyCode>();
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> live = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -59,7 +59,8 @@ namespace UnityEngine
 				foreach (var o in d) DestroyNow(o);
 			}
 			Compact();
-			lastKeys = new HashSet<KeyCode>(HeldKeys);
+			lastKeys.Clear();
+			lastKeys.UnionWith(HeldKeys);
 			time += FrameTime;
 		}
 

@@ -327,10 +327,12 @@ public class UserData : Singleton<UserData> {
 	// Packs: PACK_CARD_NUM cards of the series, a card of rarity r weighing (5 - r)^2 (16:9:4:1)
 	List<StoredCardData> PublishPack(int seriesNo) {
 		var pool = Masters.GetByCond<CardMaster>(m => m.SeriesNo == seriesNo && !m.BadCard);
+		Func<CardMaster, int> weight = m => (5 - m.Rarity) * (5 - m.Rarity);
+		int total = pool.Sum(weight);
 		var list = new List<StoredCardData>();
 		for (int i = 0; i < PACK_CARD_NUM; i++) {
-			int rn = UnityEngine.Random.Range(0, pool.Sum(m => (5 - m.Rarity) * (5 - m.Rarity)));
-			list.Add(PublishGainedCard(pool.First(m => (rn -= (5 - m.Rarity) * (5 - m.Rarity)) < 0).ID, false));
+			int rn = UnityEngine.Random.Range(0, total);
+			list.Add(PublishGainedCard(pool.First(m => (rn -= weight(m)) < 0).ID, false));
 		}
 		return list;
 	}
