@@ -18,7 +18,6 @@ public static class GameServers
 	public class User
 	{
 		public string Name;
-		public double Purchased;
 	}
 
 	public class Mail
@@ -149,27 +148,30 @@ public static class GameServers
 		});
 	}
 
+	// Purchases are kept in memory only, never in servers.json: every run answers unpaid (0) unless a test's call sets one.
+	static readonly Dictionary<string, double> Purchases = new Dictionary<string, double>();
+
+	// While set, the purchase answers carry this value in place of the one the server signed (an answer altered on the way); only tests set it.
+	public static double? AlteredPurchase;
+
 	// The user's purchased currency and the server's signature over "value:id"; -1 for an unknown user.
 	public static double GetPurchasedCurrency(string id, out string key)
 	{
-		User user = Read(s => id == null ? null : s.Users.GetValueOrDefault(id));
 		key = null;
-		if (user == null) return -1;
+		if (!Login(id)) return -1;
+		double purchased = Purchases.GetValueOrDefault(id);
 		using (ECDsa ecdsa = ECDsa.Create()) {
 			int read;
 			ecdsa.ImportPkcs8PrivateKey(Convert.FromBase64String(SIGN_KEY), out read);
-			key = Convert.ToBase64String(ecdsa.SignData(Encoding.UTF8.GetBytes(user.Purchased.ToString(CultureInfo.InvariantCulture) + ":" + id), HashAlgorithmName.SHA256));
+			key = Convert.ToBase64String(ecdsa.SignData(Encoding.UTF8.GetBytes(purchased.ToString(CultureInfo.InvariantCulture) + ":" + id), HashAlgorithmName.SHA256));
 		}
-		return user.Purchased;
+		return AlteredPurchase ?? purchased;
 	}
 
 	// A purchase made outside the game; only tests call it.
 	public static void SetPurchasedCurrency(string id, double value)
 	{
-		Use(s => {
-			s.Users[id].Purchased = value;
-			return true;
-		});
+		Purchases[id] = value;
 	}
 
 	public static void CountAnalytics(string key)

@@ -245,6 +245,26 @@ public class StartupTests {
 	}
 
 	[Fact]
+	public void PurchasesTheServerDidNotSignAreRefused() {
+		Town();
+		// a key signed for another user
+		GameServers.Register("another", "Another");
+		string key;
+		double value = GameServers.GetPurchasedCurrency("another", out key);
+		Assert.False(ParseUserManager.CheckCryptedPurchasedCurrency(value, key));
+		// an answer altered on the way: the gem shop refuses it and keeps what it had
+		Press("MainMenu.OpenBuyGemScene", () => Find<BuyGemManager>());
+		GameServers.AlteredPurchase = 300;
+		try {
+			Press("BuyGemManager.ReceivePurchasedGem", DialogOpen);
+			Press("DialogPanel.OK", () => DialogOpen() && Body == "The purchase data is invalid.");
+		} finally {
+			GameServers.AlteredPurchase = null;
+		}
+		Assert.Equal(0, Basic.PurchasedGem);
+	}
+
+	[Fact]
 	public void MusicFadesAndSoundsPlay() {
 		BootToTitle();
 		Assert.Equal("town", AudioManager.Instance.GetComponent<AudioSource>().clip.name);
