@@ -176,26 +176,29 @@ public static class Host {
 
 	// What the screen shows: the open dialog, then every text that changed since the last print
 	public static void Print() {
-		var skip = new List<Text>();
+		var skip = new List<Component>();
 		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogPanel>()) {
 			skip.AddRange(new[] { dialog.LblBody, dialog.LblOK, dialog.LblCancel });
 			if (dialog.Window.activeSelf) {
 				Console.WriteLine("[dialog] " + dialog.LblBody.text + " [" + dialog.LblOK.text + (dialog.BtnCancel.activeSelf ? " / " + dialog.LblCancel.text : string.Empty) + "]");
 			}
 		}
-		foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>()) {
-			if (skip.Contains(text) || shown.TryGetValue(text, out var old) && old == text.text) {
+		// the labels, and the input fields with what is typed in them
+		var widgets = UnityEngine.Object.FindObjectsOfType<Text>().Select(t => (Component)t).Concat(UnityEngine.Object.FindObjectsOfType<InputField>());
+		foreach (var text in widgets) {
+			string value = text is Text label ? label.text : ((InputField)text).text;
+			if (skip.Contains(text) || shown.TryGetValue(text, out var old) && old == value) {
 				continue;
 			}
-			shown[text] = text.text;
-			if (text.text.Length > 0) {
-				Console.WriteLine("  " + Label(text) + ": " + text.text.Replace("\n", " | "));
+			shown[text] = value;
+			if (value.Length > 0) {
+				Console.WriteLine("  " + Label(text) + ": " + value.Replace("\n", " | "));
 			}
 		}
 	}
 
 	// "Owner.Field" (Owner#n when there are several): the game component on the text's parent object
-	static string Label(Text text) {
+	static string Label(Component text) {
 		var parent = text.transform.parent;
 		var owner = parent?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Assembly != typeof(Text).Assembly);
 		if (owner == null) {

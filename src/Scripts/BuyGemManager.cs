@@ -29,6 +29,7 @@ public class BuyGemManager : Singleton<BuyGemManager>
 
 	public void SetUserID ()
 	{
+		IPFUserID.text = UserData.Instance.BasicData.LoginID;
 	}
 
 	public void ConfirmPurchase (int no)

@@ -35,7 +35,7 @@ public class BattleFlowTests {
 		Until(BattleReady);
 		Assert.False(BattlePickCardManager.Instance.DialogTarget.activeSelf);
 		Assert.Contains(offer[3].ThisCard, Me.CardList.DisCards);
-		Assert.Contains(offer[3].ThisCard.CardID, UserData.Instance.BasicData.CraftList);
+		Assert.Contains(offer[3].ThisCard.CardID, StoredData.LoadData<UserStoredBasic>("UserStoredBasic").CraftList);
 		// floor 2: a new enemy at full HP; the player's PP and hand go on as they were
 		Assert.Equal((2, next[0].ID, 0), (BC.BasicData.CurrentFloor, Foe.ThisEnemy.ID, BC.BasicData.ThisBattleTurn));
 		Assert.Equal(Foe.MaxHP, Foe.HP);
@@ -90,6 +90,8 @@ public class BattleFlowTests {
 		}
 		Press("RewardListManager.OnClose", () => Find<MainMenu>());
 		Until(() => !Find<BattleController>());
+		// the town shows the new best score's rank (best, new ranking, weekly)
+		Until(() => MainMenu.instance.LblRank.text == "1\n0\n0");
 	}
 
 	[Fact]

@@ -34,20 +34,6 @@ public class BattleTests {
 	}
 
 	[Fact]
-	public void TownStartsARunAfterTheDungeonIntro() {
-		ToDungeonGate(BootToTown());
-		Host.Press("DungeonRow#0.ClickRow");
-		Host.Press("DifficultyRow#0.ClickRow");
-		Host.Press("DeckRow#0.ClickDeck");
-		Press("DungeonPrepareManager.StartAdventure", () => Find<BattleController>());
-		Assert.True(BossAppearPanelManager.Instance.DSTarget.activeSelf);
-		Assert.Equal("Cave of Beginnings", BossAppearPanelManager.Instance.LblDungeonName.text);
-		Until(BattleReady);
-		Assert.False(BossAppearPanelManager.Instance.DSTarget.activeSelf);
-		Assert.Equal(("D0000001", 0), (BC.BasicData.DungeonID, BC.BasicData.Difficulty));
-	}
-
-	[Fact]
 	public void SavedBattleGoesOnAfterARestart() {
 		string folder = StartBattle();
 		Press(Tap(InHand("C0000008")), BattleReady);

@@ -42,6 +42,9 @@ public class StartupTests {
 		Press("OpeningController.TouchScreen", () => Find<TitleController>());
 		Press("TitleController.ClickStartGame", () => Find<MainMenu>());
 		Assert.Equal("Starter Deck", UserData.Instance.DeckData.Decks[0].DeckName);
+		// the daily quest done in the first battle stays done on the player's first day
+		Until(() => Loading == null);
+		Assert.Contains("Q0000004", Basic.ClearedQuests);
 	}
 
 	[Fact]
@@ -228,6 +231,7 @@ public class StartupTests {
 	public void GemsBoughtElsewhereAreReceivedOnlyAsTheServerSigns() {
 		string folder = Town();
 		Press("MainMenu.OpenBuyGemScene", () => Find<BuyGemManager>());
+		Assert.Equal(Basic.LoginID, BuyGemManager.Instance.IPFUserID.text);
 		Press("BuyGemManager.ReceivePurchasedGem", DialogOpen);
 		Press("DialogPanel.OK", () => DialogOpen() && Body == "No new gems.");
 		Host.Press("DialogPanel.OK");

@@ -62,6 +62,7 @@ public class TownInfoTests {
 	public void AvatarShowsTheDeckCardWhereItWasLeft() {
 		string folder = BootToLoadedTown();
 		var card = UserData.Instance.DeckData.Decks[0].DeckDisplayCard().ThisMaster();
+		Until(() => MainMenu.instance.AvatarCH.texture != null);
 		Assert.Equal(card.DispImage, MainMenu.instance.AvatarCH.texture.name);
 		Assert.Equal(card.BGImage, MainMenu.instance.AvatarBG.texture.name);
 		// dragged: the place is taken within 3 seconds and kept with the next save

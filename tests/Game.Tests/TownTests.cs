@@ -294,7 +294,8 @@ public class TownTests {
 
 	[Fact]
 	public void ADungeonDifficultyAndDeckAreChosenAndTheBattleStarts() {
-		BootToLoadedTown();
+		// a returning player: the first launch goes straight into the battle
+		ReturnToTown(BootToTown());
 		ToGate();
 		Assert.Equal("D0000001", Gate.ThisDungeon.ID);
 		Choose(Rows<DifficultyRow>(Gate.Diffs)[0], () => Gate.DeckPanel.activeSelf && Rows<DeckRow>(Gate.Decks).Length == 1);
@@ -305,6 +306,12 @@ public class TownTests {
 		Assert.Equal(0, BattleController.DungeonDifficulty);
 		Assert.Equal(U.DeckData.Decks[0].Cards, Basic.CurrentDeckCards);
 		Assert.False(Find<MainMenu>());
+		// the dungeon's intro, then the battle
+		Assert.True(BossAppearPanelManager.Instance.DSTarget.activeSelf);
+		Assert.Equal("Cave of Beginnings", BossAppearPanelManager.Instance.LblDungeonName.text);
+		Until(BattleReady);
+		Assert.False(BossAppearPanelManager.Instance.DSTarget.activeSelf);
+		Assert.Equal(("D0000001", 0), (BC.BasicData.DungeonID, BC.BasicData.Difficulty));
 	}
 
 	[Fact]

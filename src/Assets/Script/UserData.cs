@@ -95,7 +95,9 @@ public class UserData : Singleton<UserData> {
 			CardData.PossCards.AddRange(cards);
 			BasicData.DictCards.AddRange(cards.Select(c => c.CardID));
 			DeckData.Decks.Add(StoredDeckSet.NewInstance("Starter Deck", cards.ToList()));
-			CheckQuestStates(QuestMaster.COND_INIT);
+			// the player's first day and week are those of their creation: today's deal and the first quests
+			BasicData.WeekStart = GetWeekStartDate(GameData.RealTime);
+			CheckDayChange();
 			SaveTotalImmediately();
 		}
 		// Sale marks are not kept; decks hold the possessed cards themselves
@@ -393,6 +395,7 @@ public class UserData : Singleton<UserData> {
 	public void AddCraftCard(string cardId) {
 		if (!BasicData.CraftList.Contains(cardId)) {
 			BasicData.CraftList.Add(cardId);
+			SaveBasic();
 		}
 	}
 #endregion

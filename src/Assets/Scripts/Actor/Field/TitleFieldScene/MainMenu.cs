@@ -203,6 +203,7 @@ public class MainMenu : MonoBehaviour
 	}
 	private void SetRankData(bool dummy = true)
 	{
+		LblRank.text = string.Format("{0}\n{1}\n{2}", GameData.Instance.BestRanking.ToString("N0"), GameData.Instance.NewRanking.ToString("N0"), GameData.Instance.WeeklyRanking.ToString("N0"));
 	}
 
 	public void StartCheckFriends()
