@@ -294,7 +294,7 @@ public class TownTests {
 
 	[Fact]
 	public void ADungeonDifficultyAndDeckAreChosenAndTheBattleStarts() {
-		// a returning player: the first launch goes straight into the battle
+		// a returning player: the first launch skips the dungeon's intro
 		ReturnToTown(BootToTown());
 		ToGate();
 		Assert.Equal("D0000001", Gate.ThisDungeon.ID);
