@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -120,6 +121,35 @@ public class StartupTests {
 		Press("DialogPanel.OK", () => Find<BattleController>() || Find<OpeningController>());
 		Assert.True(Find<OpeningController>());
 		Assert.True(string.IsNullOrEmpty(SaveHelper.LoadData(BattleStoredBasic.StoredPlace())));
+	}
+
+	[Fact]
+	public void MasterNumbersReadAlikeOnACommaDecimalDevice() {
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			BootToTitle();
+			var row = new GameObject("row").AddComponent<MasterData>();
+			row.SetData(new Dictionary<string, string> { { "ID", "X" }, { "Rate", "0.5" } });
+			Assert.Equal(0.5, row.GetNumber("Rate"));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
+	public void TipsComeInAFairOrder() {
+		BootToTitle();
+		var label = new GameObject("tips").AddComponent<UnityEngine.UI.Text>();
+		int again = 0;
+		string last = null;
+		for (int i = 0; i < 200; i++) {
+			GameData.Instance.SetTips(label);
+			again += label.text == last ? 1 : 0;
+			last = label.text;
+		}
+		// four tips: the same one comes again about one time in four
+		Assert.InRange(again, 20, 80);
 	}
 
 	[Fact]

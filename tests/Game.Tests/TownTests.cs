@@ -104,6 +104,8 @@ public class TownTests {
 		Assert.DoesNotContain("Q0000006", Basic.QuestList);
 		// a first clear too: the day's deal comes first, the new dungeons wait for the next visit
 		Basic.ClearedDifficulty = 0;
+		// and a cleared quest that the masters no longer hold
+		Basic.ClearedQuests.Add("Q9999999");
 		U.SaveBasic();
 		ReturnToTown(folder);
 		Assert.True(Basic.CanGainDailyPack);

@@ -567,9 +567,7 @@ public class GameData : Singleton<GameData> {
 		}
 
 		var Lang = IsJp ? SystemLanguage.Japanese.ToString () : SystemLanguage.English.ToString ();
-		Tips [Lang].Sort (delegate(string a, string b) {
-			return UnityEngine.Random.Range (-1, 2);
-		});
+		Tips [Lang] = Tips [Lang].OrderBy (t => UnityEngine.Random.Range (0, 100)).ToList ();
 		Target.text = "<Tips>\n" + Tips [Lang].FirstOrDefault().Replace("__", "\n");
 	}
 

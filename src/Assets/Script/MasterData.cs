@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// エディタ上でマスタ管理するクラス
@@ -63,7 +64,7 @@ public class MasterData : MonoBehaviour {
 		}
 
 		if (Data.ContainsKey (key)) {
-			CachedNumbers[key] = double.Parse (Data [key]);
+			CachedNumbers[key] = double.Parse (Data [key], CultureInfo.InvariantCulture);
 			return CachedNumbers [key];
 		}
 
@@ -76,7 +77,7 @@ public class MasterData : MonoBehaviour {
 		}
 
 		if (Data.ContainsKey (key)) {
-			return DateTime.Parse(Data [key]);
+			return DateTime.Parse(Data [key], CultureInfo.InvariantCulture);
 		}
 
 		return DateTime.MinValue;

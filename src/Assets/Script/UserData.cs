@@ -446,7 +446,7 @@ public class UserData : Singleton<UserData> {
 		BasicData.CanGainDailyPack = true;
 		BasicData.CraftStar = LIMITED_CRAFT_STARS_MAX;
 		BasicData.SharedBonusCount = 1;
-		BasicData.ClearedQuests.RemoveAll(id => QuestMaster.GetByID(id).QuestType == QuestMaster.QUEST_TYPE.DAILY);
+		BasicData.ClearedQuests.RemoveAll(id => QuestMaster.GetByID(id) != null && QuestMaster.GetByID(id).QuestType == QuestMaster.QUEST_TYPE.DAILY);
 		CheckQuestStates(QuestMaster.COND_INIT);
 		return true;
 	}

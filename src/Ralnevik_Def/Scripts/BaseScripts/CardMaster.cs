@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 public class CardMaster : MasterBase
 {
@@ -366,8 +367,8 @@ public class CardMaster : MasterBase
         case "Convert":
           from = oneAction.Skip(2).First();
           to = oneAction.Skip(3).First();
-          count = double.Parse(oneAction.Skip(4).First());
-          guardNum = double.Parse(oneAction.Skip(5).First());
+          count = double.Parse(oneAction.Skip(4).First(), CultureInfo.InvariantCulture);
+          guardNum = double.Parse(oneAction.Skip(5).First(), CultureInfo.InvariantCulture);
           StatementMaster fromState = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == from);
           StatementMaster toState = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == to);
           extraEffectText += "\n" + string.Format(LangManager.GetString("TEXT_CARDTEXT_CONVERT"), oneAction.Skip(1).First() == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"), fromState.DispName, count, toState.DispName, guardNum);
@@ -375,8 +376,8 @@ public class CardMaster : MasterBase
         case "Transfer":
           from = oneAction.Skip(2).First();
           to = oneAction.Skip(3).First();
-          count = double.Parse(oneAction.Skip(4).First());
-          guardNum = double.Parse(oneAction.Skip(5).First());
+          count = double.Parse(oneAction.Skip(4).First(), CultureInfo.InvariantCulture);
+          guardNum = double.Parse(oneAction.Skip(5).First(), CultureInfo.InvariantCulture);
           StatementMaster fromMaster = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == from);
           StatementMaster toMaster = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == to);
           extraEffectText += "\n" + string.Format(LangManager.GetString("TEXT_CARDTEXT_TRANSFER"), oneAction.Skip(1).First() == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"), fromMaster.DispName, count, toMaster.DispName, guardNum, oneAction.Skip(1).First() == "self" ? LangManager.GetString("WORD_OPPO") : LangManager.GetString("WORD_SELF"));
@@ -413,7 +414,7 @@ public class CardMaster : MasterBase
           extraEffectText += "\n" + LangManager.GetString("TEXT_CARDTEXT_SHUFFLE");
           break;
         case "ReducedPP":
-          n = double.Parse(oneAction.Skip(1).First());
+          n = double.Parse(oneAction.Skip(1).First(), CultureInfo.InvariantCulture);
           extraEffectText += "\n" + string.Format(LangManager.GetString("TEXT_CARDTEXT_REDUCE_PP"), n.ToString());
           break;
         }
@@ -492,8 +493,8 @@ public class CardMaster : MasterBase
       case "Convert":
         string from = oneAction.Skip(2).First();
         string to = oneAction.Skip(3).First();
-        double origin = double.Parse(oneAction.Skip(4).First());
-        double toNum = double.Parse(oneAction.Skip(5).First());
+        double origin = double.Parse(oneAction.Skip(4).First(), CultureInfo.InvariantCulture);
+        double toNum = double.Parse(oneAction.Skip(5).First(), CultureInfo.InvariantCulture);
         StatementMaster fromMaster = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == from);
         StatementMaster toMaster = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == to);
         extraEffectText += "\n" + string.Format(LangManager.GetString("TEXT_CARDTEXT_CONVERT"), oneAction.Skip(1).First() == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"), fromMaster.DispName, origin, toMaster.DispName, toNum);
