@@ -74,6 +74,7 @@ public class Masters : Singleton <Masters> {
 			Debug.LogError(w.error);	
 			Debug.LogError(w.url);	
 		}
+		w.Dispose();
 
 		
         MasterPrepared = true;

@@ -68,7 +68,7 @@ namespace UnityEngine
 	}
 
 	// file:// reads the disk (a folder is an asset bundle); http(s) is answered by GameServers, else fails as with no network. Done after a frame.
-	public class WWW
+	public class WWW : IDisposable
 	{
 		readonly int doneFrame;
 
@@ -94,6 +94,8 @@ namespace UnityEngine
 		public AssetBundle assetBundle { get; }
 		public Texture2D texture { get { return new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(url) }; } }
 		public bool isDone { get { return Player.frameCount >= doneFrame; } }
+		// Unity frees the download's native buffers; the loaded asset bundle stays
+		public void Dispose() { }
 	}
 
 	public static class Resources

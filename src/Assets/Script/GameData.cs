@@ -240,7 +240,7 @@ public class GameData : Singleton<GameData> {
 				int.Parse(times.Skip (3).First ()),
 				int.Parse(times.Skip (4).First ()),
 				int.Parse(times.Skip (5).First ())
-				);
+				).AddSeconds (-Time.realtimeSinceStartup);
 			Debug.Log ("ServerTime = " + ServerTime);
 
 			GetLangData ();

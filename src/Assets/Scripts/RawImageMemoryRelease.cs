@@ -11,7 +11,7 @@ public class RawImageMemoryRelease : MonoBehaviour {
 
 	void OnDestroy(){
 		Debug.Log("RawImageMemoryRelease OnDestroy()");
-		Destroy (Target);
+		Destroy (Target.texture);
 	}
 
 }

@@ -38,10 +38,17 @@ public class TransportManager : MonoBehaviour {
 				DialogPanel.OpenDialog(LangManager.GetString("TEXT_ERROR_FOR_NO_DATA"), null);
 				return;
 			}
-			Dictionary<string, string> IndividualData = LitJson.JsonMapper.ToObject<Dictionary<string, string>>(target.body);
-			UserStoredBasic storedBasic = LitJson.JsonMapper.ToObject<UserStoredBasic>(IndividualData["Basic"]);
-			UserStoredCards storedCards = LitJson.JsonMapper.ToObject<UserStoredCards>(IndividualData["Card"]);
-			UserStoredDeckSet storedDeckSet = LitJson.JsonMapper.ToObject<UserStoredDeckSet>(IndividualData["Deck"]);
+			UserStoredBasic storedBasic = null;
+			UserStoredCards storedCards = null;
+			UserStoredDeckSet storedDeckSet = null;
+			try {
+				Dictionary<string, string> IndividualData = LitJson.JsonMapper.ToObject<Dictionary<string, string>>(target.body);
+				storedBasic = LitJson.JsonMapper.ToObject<UserStoredBasic>(IndividualData["Basic"]);
+				storedCards = LitJson.JsonMapper.ToObject<UserStoredCards>(IndividualData["Card"]);
+				storedDeckSet = LitJson.JsonMapper.ToObject<UserStoredDeckSet>(IndividualData["Deck"]);
+			} catch (System.Exception) {
+				// a record without the three parts opens no data, as below
+			}
 			if(storedBasic == null || storedCards == null || storedDeckSet == null){
 				DialogPanel.OpenDialog(LangManager.GetString("TEXT_ERROR_FOR_OPEN_DATA"), null);
 				return;

@@ -23,6 +23,7 @@ public class TextureManager : Singleton<TextureManager> {
 			Debug.LogError(w.error);
 			Debug.LogError(w.url);
 		}
+		w.Dispose();
 		AsyncManager.RunBoolReturn(OnEnd, result);
 	}
 

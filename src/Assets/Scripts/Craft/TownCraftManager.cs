@@ -56,7 +56,7 @@ public class TownCraftManager : Singleton<TownCraftManager>
         Cards.SetData(CardRows);
 
         UserData.Instance.OpenTutorial(16);
-        GameData.Instance.StartCoroutine(WaitForCloseTutorial());
+        StartCoroutine(WaitForCloseTutorial());
     }
 
     private static IEnumerator WaitForCloseTutorial()

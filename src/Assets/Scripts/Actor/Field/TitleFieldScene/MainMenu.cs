@@ -352,8 +352,8 @@ public class MainMenu : MonoBehaviour
 
 						break;
 					}
-					if (DungeonPrepareManager.PreSelectDungeon != null) break;
 				}
+				if (DungeonPrepareManager.PreSelectDungeon != null) break;
 			}
 			//それでも見つからなかったらローグ
 			if (DungeonPrepareManager.PreSelectDungeon == null)
