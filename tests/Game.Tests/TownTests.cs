@@ -144,6 +144,16 @@ public class TownTests {
 	}
 
 	[Fact]
+	public void TheCardBoxJumpsThreePagesAndBuildsEachNewPageOnce() {
+		BootToLoadedTown();
+		Own(71, "C0000011");
+		var box = Box();
+		// the two pages left behind become pages 4 and 5
+		Press(Name(box) + ".ListPageNext 3", () => Shown(box, 41) && box.LblPage.text == "4/5");
+		Assert.Equal(Owned.Skip(60), Page(box, 4).Concat(Page(box, 5)).Select(sc => sc.ThisCard));
+	}
+
+	[Fact]
 	public void AProtectedCardIsKeptWhileBulkAndMassSalesPayAndRemoveCards() {
 		BootToLoadedTown();
 		Own(5, "C0000011");
@@ -157,7 +167,7 @@ public class TownTests {
 		Press(Name(box) + ".SwitchProtectMode False", () => !box.ProtectPanel.activeSelf);
 		// the bulk sale: the copies beyond three, never the protected one
 		Press(Name(box) + ".ConfirmBulkSell", DialogOpen);
-		Press("DialogPanel.OK", () => Basic.Gold > gold);
+		Press("DialogPanel.OK", () => Basic.Gold > gold && Shown(box, 14));
 		Assert.Equal(gold + 20, Basic.Gold);
 		Assert.Equal(14, Owned.Count);
 		Assert.Contains(spare[4], Owned);

@@ -437,14 +437,15 @@ public class CardList : GridPanelBase
     public int NewPageForRange(int page)
     {
         int d = PageCenterDistance(page);
+        int newPage = -1;
 
         if (d > PAGE_RANGE_MAX)
-            return CurrentPage - PAGE_RANGE_MAX;
+            newPage = page - (PAGE_RANGE_MAX * 2 + 1);
 
         if (d < -PAGE_RANGE_MAX)
-            return CurrentPage + PAGE_RANGE_MAX;
+            newPage = page + (PAGE_RANGE_MAX * 2 + 1);
 
-        return -1;
+        return PageInRange(newPage) ? newPage : -1;
     }
 
     public float PagePosition(int page)
@@ -490,6 +491,8 @@ public class CardList : GridPanelBase
 
                 SetNum();
                 MainHeaderManager.ReloadData();
+                // 再度初期化する
+                InitPagingData();
             }
 
             UserData.Instance.ResetTempCurrency();
