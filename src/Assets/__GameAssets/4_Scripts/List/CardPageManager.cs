@@ -41,8 +41,11 @@ public class CardPageManager : MonoBehaviour
             case CardListManager.LIST_TYPE.POSS_CARD:
             case CardListManager.LIST_TYPE.DECK_POOL:
                 // Maxを計算
-                MaxPage = Mathf.CeilToInt(UserData.Instance.CardData.PossCards.Count / 20f);
-                for (int page = -2; page <= 2; page++)
+                MaxPage = Mathf.CeilToInt(UserData.Instance.CardData.PossCards.Count / (float)CountPerPage);
+                // 前に作ったページを消す
+                PageList.ForEach(clm => Destroy(clm.gameObject));
+                PageList.Clear();
+                for (int page = CurrentPage - 2; page <= CurrentPage + 2; page++)
                 {
                     AddPage(page);
                 }
@@ -89,10 +92,10 @@ public class CardPageManager : MonoBehaviour
 
     public int TargetPosWipeOut(int page)
     {
-        if (page > CurrentPage + 3)
+        if (page >= CurrentPage + 3)
             return 1;
 
-        if (page > CurrentPage - 3)
+        if (page <= CurrentPage - 3)
             return -1;
 
         return 0;
@@ -103,9 +106,9 @@ public class CardPageManager : MonoBehaviour
         CurrentPage = page;
         SetButtonEnable();
 
-        foreach (var card in PageList)
+        foreach (var card in PageList.ToList())
         {
-            MoveOnePage(card, page);
+            MoveOnePage(card, card.Page);
         }
     }
 
@@ -115,9 +118,13 @@ public class CardPageManager : MonoBehaviour
         {
             case 1:
                 AddPage(page - 5);
+                PageList.Remove(Target);
+                Destroy(Target.gameObject);
                 break;
             case -1:
                 AddPage(page + 5);
+                PageList.Remove(Target);
+                Destroy(Target.gameObject);
                 break;
             default:
                 {
@@ -146,7 +153,7 @@ public class CardPageManager : MonoBehaviour
 
     void SetButtonEnable()
     {
-        BtnPrev.interactable = CurrentPage >= 1;
+        BtnPrev.interactable = CurrentPage > 1;
         BtnNext.interactable = CurrentPage < MaxPage;
     }
 }
