@@ -652,7 +652,7 @@ public class SelectionCard : GridRowBase
             switch (ThisReward)
             {
                 case REWARD_TYPE.CARD:
-                    LblCardText.text = ThisCard.ThisMaster().CardText;
+                    LblCardText.text = (ThisCard != null && ThisCard.ThisMaster() != null) ? ThisCard.ThisMaster().CardText : string.Empty;
                     break;
                 case REWARD_TYPE.GOLD:
                     LblCardText.text = RewardValue + " Gold";
