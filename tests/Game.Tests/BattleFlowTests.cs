@@ -44,6 +44,20 @@ public class BattleFlowTests {
 	}
 
 	[Fact]
+	public void AwakenFloorOffersEachAwakeningAlike() {
+		StartBattle();
+		BC.BasicData.AwakenFloorList = new List<int> { 1 };
+		// sixty runs started a second apart: one offered card is awakened; each of the seven good awakenings comes, none in a third of them
+		var start = new System.DateTime(2025, 3, 3, 12, 0, 0);
+		var awakened = Enumerable.Range(0, 60).Select(s => {
+			BC.BasicData.BattleStartTime = start.AddSeconds(s);
+			return BC.SelectedPickCard().Single(c => c.Awaken).AwakeID;
+		}).ToList();
+		Assert.Equal(7, awakened.Distinct().Count());
+		Assert.InRange(awakened.GroupBy(id => id).Max(g => g.Count()), 1, 20);
+	}
+
+	[Fact]
 	public void NinthFloorWinBringsTheBossIntroAndItsAmbush() {
 		StartBattle("D0000002");
 		BC.BasicData.CurrentFloor = 9;

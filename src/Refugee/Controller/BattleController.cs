@@ -1200,7 +1200,7 @@ public class BattleController : Singleton<BattleController> {
 		rn2 = UnityEngine.Random.Range(0, cards.Count);
 		c = cards.Skip(rn2).FirstOrDefault();
 		prob += 1 + (group);
-		if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25){
+		if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25 && cards.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).Count() > 0){
 			c = cards.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).OrderBy( m=> UnityEngine.Random.Range(0,100) ).FirstOrDefault();
 		}
 		rew.ThisReward = SelectionCard.REWARD_TYPE.CARD;
@@ -1246,7 +1246,7 @@ public class BattleController : Singleton<BattleController> {
 		c = cards.Skip(rn2).FirstOrDefault();
 		prob += 300 + (group);
 		if(rn < prob){
-			if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25){
+			if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25 && ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).Count() > 0){
 				c = ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).OrderBy( m=> UnityEngine.Random.Range(0,100) ).FirstOrDefault();
 			}
 			rew.ThisReward = SelectionCard.REWARD_TYPE.CARD;
@@ -1263,7 +1263,7 @@ public class BattleController : Singleton<BattleController> {
 		c = cards.Skip(rn2).FirstOrDefault();
 		prob += 200 + (group);
 		if(rn < prob){
-			if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25){
+			if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25 && ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).Count() > 0){
 				c = ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).OrderBy( m=> UnityEngine.Random.Range(0,100) ).FirstOrDefault();
 			}
 			rew.ThisReward = SelectionCard.REWARD_TYPE.CARD;
@@ -1278,7 +1278,7 @@ public class BattleController : Singleton<BattleController> {
 		rn2 = UnityEngine.Random.Range(0, cards.Count);
 		c = cards.Skip(rn2).FirstOrDefault();
 		prob += 100 + (group);
-		if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25){
+		if(ThisDungeon.Season && UnityEngine.Random.Range(0, 100) < 25 && ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).Count() > 0){
 			c = ThisDungeon.CardPoolList.Where( m=> m.Rarity == rarity && m.SeriesNo == -1 ).OrderBy( m=> UnityEngine.Random.Range(0,100) ).FirstOrDefault();
 		}
 		rew.ThisReward = SelectionCard.REWARD_TYPE.CARD;
@@ -1530,7 +1530,7 @@ public class BattleController : Singleton<BattleController> {
 	private void SetPickCardsAwaken(List<StoredCardData> cards){
 		System.Random r = NumberHelper.GetRandomSeedByUniqueDay(652389+BasicData.CurrentFloor+(int)BasicData.UsedEndingTurn+BasicData.BattleStartTime.Second, true, BasicData.BattleStartTime.ToString());
 		var enables = Masters.GetByCond<CardAwakenMaster>( m=> !m.BadStatus);
-		enables.Sort( (a,b)=> r.Next(-1,2) );
+		enables = enables.OrderBy( m=> r.Next() ).ToList();
 		int level = r.Next(0, 4) + 1;
 		var awge = enables.First();
 		if(awge.GetValueByLevel(level) > 0){

@@ -327,7 +327,7 @@ public class DungeonMaster : MasterBase
 			max = t.Year * 365 + t.Month * 31 + t.Day + 555555;
 		}
 		System.Random rand = new System.Random(max);
-		tmp.Sort((a, b) => { int r= rand.Next(-1,2); return r;});
+		tmp = tmp.OrderBy(em => rand.Next()).ToList();
 
 		for(int rank = 1; rank <= 4; rank++)
 		{
@@ -341,7 +341,7 @@ public class DungeonMaster : MasterBase
 
 	List<EnemyMaster> GetEnemyForMastery() {
 		List<EnemyMaster> tmp = Masters.GetByCond<EnemyMaster>(em => !em.IsBoss && em.ForChallengerBoss);
-		tmp.Sort((a, b) => UnityEngine.Random.Range(-1, 2)); // Shuffle
+		tmp = tmp.OrderBy(em => UnityEngine.Random.Range(0, 100)).ToList(); // Shuffle
 		List<EnemyMaster> Sorted = new List<EnemyMaster>();
 
 		for(int rank = 1; rank <= 4; rank++)
@@ -361,7 +361,7 @@ public class DungeonMaster : MasterBase
 			max = t.Year * 365 + t.Month * 31 + t.Day + 555555;
 		}
 		System.Random rand = new System.Random(max);
-		tmp.Sort((a, b) => rand.Next(-1,2));
+		tmp = tmp.OrderBy(em => rand.Next()).ToList();
 		List<EnemyMaster> Sorted = new List<EnemyMaster>();
 		for(int rank = 10; rank <= 20; rank += 10)
 		{
@@ -374,7 +374,7 @@ public class DungeonMaster : MasterBase
 
 	List<EnemyMaster> GetBossForMastery() {
 		List<EnemyMaster> tmp = Masters.GetByCond<EnemyMaster>(em => em.IsBoss && em.ForChallengerBoss);
-		tmp.Sort((a, b) => UnityEngine.Random.Range(-1, 2)); // Shuffle
+		tmp = tmp.OrderBy(em => UnityEngine.Random.Range(0, 100)).ToList(); // Shuffle
 		List<EnemyMaster> Sorted = new List<EnemyMaster>();
 		for(int rank = 10; rank <= 20; rank += 10)
 		{
@@ -445,7 +445,7 @@ public class DungeonMaster : MasterBase
         for(int floor = BattleController.AWAKEN_PLACED_FLOOR_MIN; floor <= BattleController.DUNGEON_FLOOR_MAX - 1; floor++) {
             ret.Add(floor);
         }
-        ret.Sort((a, b) => UnityEngine.Random.Range(-1, 2));
+        ret = ret.OrderBy(f => UnityEngine.Random.Range(0, 100)).ToList();
         ret = ret.Take(UnityEngine.Random.Range(1, 4)).ToList();
         return ret;
     }

@@ -55,7 +55,7 @@ public bool BadStatus { get { return GetBool( "BadStatus"); } }
         System.DateTime st = UserData.GetWeekStartDate( GameData.RealTime );
         int seed = st.Year * 365 + st.Month * 31 + st.Day + 999999;
         System.Random rand = new System.Random( seed );
-        list.Sort((a, b) => rand.Next(-1, 2));
+        list = list.OrderBy(m => rand.Next()).ToList();
 
         CardAwakenMaster ret = list.FirstOrDefault();
         list.Clear();
@@ -66,7 +66,7 @@ public bool BadStatus { get { return GetBool( "BadStatus"); } }
     {
         List<CardAwakenMaster> list = Masters.GetAll<CardAwakenMaster>().Select(m => m).ToList();
 
-        list.Sort((a, b) => UnityEngine.Random.Range(-1, 2));
+        list = list.OrderBy(m => UnityEngine.Random.Range(0, 100)).ToList();
 
         CardAwakenMaster ret = list.FirstOrDefault();
         list.Clear();

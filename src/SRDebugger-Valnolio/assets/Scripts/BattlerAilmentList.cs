@@ -92,7 +92,10 @@ public partial class BattlerAilmentList : MonoBehaviour
 	public void SortTemp () {
 		TempAilments.Sort ((a, b) => {
 			if (a.Key != b.Key) {
-				return (a.ThisMaster().Order < b.ThisMaster().Order) ? -1 : 1;
+				if (a.ThisMaster().Order != b.ThisMaster().Order) {
+					return (a.ThisMaster().Order < b.ThisMaster().Order) ? -1 : 1;
+				}
+				return (string.CompareOrdinal(a.Key, b.Key) < 0) ? -1 : 1;
 			}
 			if (a.Turn > 0 && b.Turn <= 0) {
 				return -1;
@@ -105,7 +108,7 @@ public partial class BattlerAilmentList : MonoBehaviour
 			} else if (a.Turn > b.Turn) {
 				return 1;
 			} else {
-				return (a.ThisMaster().Order < b.ThisMaster().Order) ? -1 : 1;
+				return 0;
 			}
 		});
 	}

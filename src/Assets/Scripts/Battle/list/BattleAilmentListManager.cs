@@ -139,10 +139,9 @@ public class BattleAilmentListManager : GridPanelBase {
 
 		List<AilmentIcon> children = GetComponentsInChildren<AilmentIcon> ().ToList ();
 		if (children.Count >= 2) {
-			AilmentIcon ChildrenFirst = children.First ();
-			AilmentIcon ChildrenLast = children.Last ();
+			List<AilmentIcon> ChildrenBefore = children.ToList ();
 			SortAilmentIconList (children);
-			if (ChildrenFirst != children.First () || ChildrenLast != children.Last ()) {
+			if (!children.SequenceEqual (ChildrenBefore)) {
 				children.ForEach (c => c.transform.SetAsLastSibling ());
 			}
 		}
