@@ -225,6 +225,7 @@ BattleActionEffect
                     user.AfterPPHealed (this);
                 } else {
                     user.ReducePP (value, true);
+                    user.AfterReducedPP (this);
                 }
                 if (UserData.Instance.BasicData.SkipPopEffect) {
                     waitTime = 0f;

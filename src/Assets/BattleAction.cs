@@ -1,6 +1,6 @@
 using System.Linq;
 
-public class BattleAction : UnityEngine.MonoBehaviour {
+public class BattleAction {
     
     
     public StoredCardData UsingCard;

@@ -1377,9 +1377,13 @@ public class BattlerData : MonoBehaviour
 				ThisParamCon.SetAilmentList (this);
 			}
 		}
-        Debug.LogWarning(action.UsingCard.ThisMaster().DispName);
-        Debug.LogWarning(action.UsingCard.ThisMaster().BadCard);
+        if (action.UsingCard.ThisMaster() != null)
+        {
+            Debug.LogWarning(action.UsingCard.ThisMaster().DispName);
+            Debug.LogWarning(action.UsingCard.ThisMaster().BadCard);
+        }
         if (AilmentList.Is("Curseback")
+            && action.UsingCard.ThisMaster() != null
             && action.UsingCard.ThisMaster().BadCard)
 		{
 			var effect = new BattleActionEffect

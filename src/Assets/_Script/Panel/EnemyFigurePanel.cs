@@ -8,7 +8,6 @@ public class EnemyFigurePanel : Singleton<EnemyFigurePanel> {
 
 	[Header("Target")]
 	public GameObject Target;
-	GameObject OldTarget;
 	public EnemyFigure TargetFigure;
 
 	[Header("Prefab")]
@@ -34,13 +33,14 @@ public class EnemyFigurePanel : Singleton<EnemyFigurePanel> {
 		}
 		TargetFigure.Disappear();
 
-		OldTarget = Target;
+		GameObject oldTarget = Target;
 		Target = null;
+		TargetFigure = null;
 
 		AsyncManager.AddDelayedAction(0.6f, () => {
 			AsyncManager.RunBoolReturn(OnEnd, true);
 			AsyncManager.AddDelayedAction(2.0f, () => {
-				Destroy(OldTarget);
+				Destroy(oldTarget);
 			});
 		});
 	}
@@ -52,13 +52,14 @@ public class EnemyFigurePanel : Singleton<EnemyFigurePanel> {
 		}
 		TargetFigure.DisappearBoss();
 
-		OldTarget = Target;
+		GameObject oldTarget = Target;
 		Target = null;
+		TargetFigure = null;
 
 		AsyncManager.AddDelayedAction(1.2f, () => {
 			AsyncManager.RunBoolReturn(OnEnd, true);
 			AsyncManager.AddDelayedAction(2.0f, () => {
-				Destroy(OldTarget);
+				Destroy(oldTarget);
 			});
 		});
 	}
