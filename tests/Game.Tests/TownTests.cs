@@ -359,24 +359,6 @@ public class TownTests {
 	}
 
 	[Fact]
-	public void TheRankingsWithNoPlaysLeftWarnAndTheStartIsRefused() {
-		BootToLoadedTown();
-		Basic.ClearedDifficulty = 0;
-		Basic.RankingPlayed = Basic.NewRankingPlayed = UserData.RANKING_PLAY_NUM;
-		ToGate();
-		foreach (int mode in new[] { 2, 5 }) {
-			Press("DungeonPrepareManager.ClickDungeonExtra " + mode, DialogOpen);
-			Assert.Equal(Text("TEXT_BATTLE_ALERT_LIMIT"), Body);
-			Press("DialogPanel.OK", () => !Loading && Gate.ThisDungeon.ID == (mode == 2 ? "D0300001" : "D0400001"));
-			Choose(Rows<DifficultyRow>(Gate.Diffs)[0], () => Gate.DeckPanel.activeSelf);
-			Choose(Rows<DeckRow>(Gate.Decks)[0], () => Gate.ConfirmPanel.activeSelf);
-			Host.Press("DungeonPrepareManager.StartAdventure");
-			Assert.Equal(Text("TEXT_BATTLE_START_LIMIT"), Toast);
-			Assert.False(Loading);
-		}
-	}
-
-	[Fact]
 	public void TheRecommendationAndTheRecentRunChooseForThePlayer() {
 		BootToLoadedTown();
 		Basic.ClearedDifficulty = 0;

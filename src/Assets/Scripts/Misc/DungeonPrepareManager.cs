@@ -397,14 +397,6 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
         {
             limit = true;
         }
-        if (ThisDungeon.ScoreByRealtime && UserData.Instance.BasicData.RankingPlayed >= UserData.RANKING_PLAY_NUM)
-        {
-            limit = true;
-        }
-        if (ThisDungeon.Ranking && UserData.Instance.BasicData.NewRankingPlayed >= UserData.RANKING_PLAY_NUM)
-        {
-            limit = true;
-        }
 
         if (limit)
         {
