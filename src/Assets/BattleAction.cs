@@ -140,8 +140,8 @@ public class BattleAction {
                     switch (item.First())
                     {
                         case "NDmgDeck":
-                            effectValue = (System.Double.Parse(item.Skip(1).First()) * this.ActUser.CardList.TotalCards().Count);
-                            times = (System.Double.Parse(item.Skip(2).First()) + this.ActUser.AilmentList.Has("Chasing"));
+                            effectValue = (System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture) * this.ActUser.CardList.TotalCards().Count);
+                            times = (System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture) + this.ActUser.AilmentList.Has("Chasing"));
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -153,8 +153,8 @@ public class BattleAction {
                             }
                             break;
                         case "FDmgDeck":
-                            effectValue = (System.Double.Parse(item.Skip(1).First()) * this.ActUser.CardList.TotalCards().Count);
-                            times = (System.Double.Parse(item.Skip(2).First()) + this.ActUser.AilmentList.Has("Bullet"));
+                            effectValue = (System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture) * this.ActUser.CardList.TotalCards().Count);
+                            times = (System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture) + this.ActUser.AilmentList.Has("Bullet"));
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -166,8 +166,8 @@ public class BattleAction {
                             }
                             break;
                         case "HealDeck":
-                            effectValue = (System.Double.Parse(item.Skip(1).First()) * this.ActUser.CardList.TotalCards().Count);
-                            times = System.Double.Parse(item.Skip(2).First());
+                            effectValue = (System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture) * this.ActUser.CardList.TotalCards().Count);
+                            times = System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture);
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -179,9 +179,9 @@ public class BattleAction {
                             }
                             break;
                         case "GuardDeck":
-                            effectValue = (System.Double.Parse(item.Skip(1).First()) * this.ActUser.CardList.TotalCards().Count);
-                            times = System.Double.Parse(item.Skip(2).First());
-                            turnCount = System.Double.Parse(item.Skip(3).First());
+                            effectValue = (System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture) * this.ActUser.CardList.TotalCards().Count);
+                            times = System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            turnCount = System.Double.Parse(item.Skip(3).First(), System.Globalization.CultureInfo.InvariantCulture);
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -193,9 +193,9 @@ public class BattleAction {
                             }
                             break;
                         case "ShieldDeck":
-                            effectValue = (System.Double.Parse(item.Skip(1).First()) * this.ActUser.CardList.TotalCards().Count);
-                            times = System.Double.Parse(item.Skip(2).First());
-                            turnCount = System.Double.Parse(item.Skip(3).First());
+                            effectValue = (System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture) * this.ActUser.CardList.TotalCards().Count);
+                            times = System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            turnCount = System.Double.Parse(item.Skip(3).First(), System.Globalization.CultureInfo.InvariantCulture);
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -207,8 +207,8 @@ public class BattleAction {
                             }
                             break;
                         case "SelfDmg":
-                            effectValue = System.Double.Parse(item.Skip(1).First());
-                            times = System.Double.Parse(item.Skip(2).First());
+                            effectValue = System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            times = System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture);
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -220,8 +220,8 @@ public class BattleAction {
                             }
                             break;
                         case "OppoHeal":
-                            effectValue = System.Double.Parse(item.Skip(1).First());
-                            times = System.Double.Parse(item.Skip(2).First());
+                            effectValue = System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            times = System.Double.Parse(item.Skip(2).First(), System.Globalization.CultureInfo.InvariantCulture);
                             if ((effectValue > 0))
                             {
                                 for (System.Int32 n = 0
@@ -236,10 +236,10 @@ public class BattleAction {
                             switch (item.Skip(1).First())
                             {
                                 case "self":
-                                    this.ActEffects.Add(new BattleActionEffect {key = "GainAilment", ailment = item.Skip(2).First(), value = System.Double.Parse(item.Skip(3).First()), turn = System.Double.Parse(item.Skip(4).First())});
+                                    this.ActEffects.Add(new BattleActionEffect {key = "GainAilment", ailment = item.Skip(2).First(), value = System.Double.Parse(item.Skip(3).First(), System.Globalization.CultureInfo.InvariantCulture), turn = System.Double.Parse(item.Skip(4).First(), System.Globalization.CultureInfo.InvariantCulture)});
                                     break;
                                 case "oppo":
-                                    this.ActEffects.Add(new BattleActionEffect {key = "AddAilment", ailment = item.Skip(2).First(), value = System.Double.Parse(item.Skip(3).First()), turn = System.Double.Parse(item.Skip(4).First())});
+                                    this.ActEffects.Add(new BattleActionEffect {key = "AddAilment", ailment = item.Skip(2).First(), value = System.Double.Parse(item.Skip(3).First(), System.Globalization.CultureInfo.InvariantCulture), turn = System.Double.Parse(item.Skip(4).First(), System.Globalization.CultureInfo.InvariantCulture)});
                                     break;
                             }
                             break;
@@ -247,8 +247,8 @@ public class BattleAction {
                             convertedValue = 0;
                             fromAilment = item.Skip(2).First();
                             toAilment = item.Skip(3).First();
-                            times = System.Double.Parse(item.Skip(4).First());
-                            turnCount = System.Double.Parse(item.Skip(5).First());
+                            times = System.Double.Parse(item.Skip(4).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            turnCount = System.Double.Parse(item.Skip(5).First(), System.Globalization.CultureInfo.InvariantCulture);
                             switch (item.Skip(1).First())
                             {
                                 case "self":
@@ -282,8 +282,8 @@ public class BattleAction {
                             convertedValue = 0;
                             fromAilment = item.Skip(2).First();
                             toAilment = item.Skip(3).First();
-                            times = System.Double.Parse(item.Skip(4).First());
-                            turnCount = System.Double.Parse(item.Skip(5).First());
+                            times = System.Double.Parse(item.Skip(4).First(), System.Globalization.CultureInfo.InvariantCulture);
+                            turnCount = System.Double.Parse(item.Skip(5).First(), System.Globalization.CultureInfo.InvariantCulture);
                             switch (item.Skip(1).First())
                             {
                                 case "oppo":
@@ -314,7 +314,7 @@ public class BattleAction {
                             }
                             break;
                         case "ReturnPile":
-                            times = System.Double.Parse(item.Skip(1).First());
+                            times = System.Double.Parse(item.Skip(1).First(), System.Globalization.CultureInfo.InvariantCulture);
                             this.ActEffects.Add(new BattleActionEffect {key = item.First(), value = times});
                             break;
                         case "ReducePP":

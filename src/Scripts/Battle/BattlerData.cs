@@ -108,7 +108,7 @@ public class BattlerData : MonoBehaviour
         {
             foreach(var row in ThisEnemy.PassiveList())
             {
-                double val = double.Parse(row["value"].ToString());
+                double val = double.Parse(row["value"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 var stm = Masters.GetOneByCond<StatementMaster>(sm => sm.KeyString == row["type"].ToString());
                 if(DamageRate != 0 && stm.HasValue && stm.RateRelateValue)
                 {

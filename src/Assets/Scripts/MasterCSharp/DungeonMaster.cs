@@ -145,8 +145,8 @@ public class DungeonMaster : MasterBase
         Debug.Log("Not Season");
         if (!Season)    return false;
         var periods  = SeasonSpan.Split(',');
-        DateTime from = DateTime.Parse(periods.FirstOrDefault());
-        DateTime to = DateTime.Parse(periods.LastOrDefault());
+        DateTime from = DateTime.Parse(periods.FirstOrDefault(), System.Globalization.CultureInfo.InvariantCulture);
+        DateTime to = DateTime.Parse(periods.LastOrDefault(), System.Globalization.CultureInfo.InvariantCulture);
         Debug.Log("from " + from.ToString());
         Debug.Log("to " + to.ToString());
         if (GameData.RealTime.Date < from || GameData.RealTime.Date > to) return false;
