@@ -41,6 +41,7 @@ public class AudioManager : Singleton<AudioManager> {
 			Debug.LogError(w.error);
 			Debug.LogError(w.url);
 		}
+		w.Dispose();
 		AsyncManager.RunBoolReturn (OnEnd, result);
 	}
 

@@ -43,6 +43,7 @@ public class LangManager : Singleton<LangManager> {
 			Debug.LogError(w.error);
 			Debug.LogError(w.url);
 		}
+		w.Dispose();
 		this.FinishLoad = true;
 		AsyncManager.RunBoolReturn(OnEnd, result);
 	}
