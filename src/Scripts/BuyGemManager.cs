@@ -13,7 +13,7 @@ public class BuyGemManager : Singleton<BuyGemManager>
         RecentPayload = string.Empty;
 
 	public static BuyGemManager Instance {
-		get { return mInstance as BuyGemManager; }
+		get { return mInstance; }
 		set { mInstance = value; }
 	}
 

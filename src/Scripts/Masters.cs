@@ -15,7 +15,7 @@ public class Masters : Singleton <Masters> {
 
 	
 	public static Masters Instance{ 
-		get { return Singleton<Masters>.mInstance as Masters; } 
+		get { return Singleton<Masters>.mInstance; } 
 		set { Singleton<Masters>.mInstance = value; }
 	}
 

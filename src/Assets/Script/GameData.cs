@@ -64,7 +64,7 @@ public class GameData : Singleton<GameData> {
 
 	static public GameData Instance {
 		get {
-			return GameData.mInstance as GameData;
+			return GameData.mInstance;
 		}
 		set
 		{

@@ -28,7 +28,7 @@ public class ConfigPanel : Singleton<ConfigPanel> {
 
 	public static ConfigPanel Instance{
 		set{ mInstance = value; }
-		get{ return mInstance as ConfigPanel; }
+		get{ return mInstance; }
 	}
 
 	public static void Open(){

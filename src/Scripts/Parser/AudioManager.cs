@@ -10,7 +10,7 @@ public class AudioManager : Singleton<AudioManager> {
 
 	public static AudioManager Instance{
 		set{ mInstance = value; }
-		get{ return mInstance as AudioManager; }
+		get{ return mInstance; }
 	}
 
 	void Update(){

@@ -12,7 +12,7 @@ public class LangManager : Singleton<LangManager> {
 
 	public static LangManager Instance{
 		set{ mInstance = value; }
-		get{ return mInstance as LangManager; }
+		get{ return mInstance; }
 	}
 
 	public IEnumerator LoadData(UnityEngine.Events.UnityAction<bool> OnEnd){

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 
 public class EnemyFigurePanel : Singleton<EnemyFigurePanel> {
 
-	public static new EnemyFigurePanel Instance { get { return mInstance as EnemyFigurePanel; } set { mInstance = value; } }
+	public static new EnemyFigurePanel Instance { get { return mInstance; } set { mInstance = value; } }
 
 	[Header("Target")]
 	public GameObject Target;
