@@ -54,8 +54,7 @@ public class CardListManager : GridPanelBase {
 	
 	SelectableCard PlaceNewCardCommon(RowDataBase row){
 		GameObject target = this.AddNewRow(row);
-		SelectableCard selectCard = target.GetComponent<SelectableCard>();
-		return selectCard;
+		return target.GetComponent<SelectableCard>();
 	}
 	
 	public void SelectCard(SelectableCard card){
