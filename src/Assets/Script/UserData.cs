@@ -30,7 +30,6 @@ public class UserData : Singleton<UserData> {
 	public const string MASTER_LEAGUE_ICON_IMAGE4 = "league_icon4";
 	public const string MASTER_LEAGUE_ICON_IMAGE5 = "league_icon5";
 
-	// Numbers the callers don't show are plain choices (DECK_INCLUDE_CARD_MAX is DeckRow's "/10")
 	public const int BONUS_MAX = 5;
 	public const int BONUS_CHARGE_SEC = 1800;
 	// The game day (and the week, from Wednesday) starts at 05:00: RealTime.AddHours(DAY_CHANGE_CHECK_HOUR).Date is today
