@@ -93,7 +93,7 @@ public class BattleController : Singleton<BattleController> {
 	}
 	IEnumerator _WaitForSave(){
 		while(true){
-			yield return new WaitForSeconds(60);
+			yield return new WaitForSeconds(AutoSaveTime);
 			this.DoSaveDelayed();
 		}
 	}
@@ -855,7 +855,7 @@ public class BattleController : Singleton<BattleController> {
 
 	private List<ListCardData> RandomRewards(bool win = false){
 		var list = new List<ListCardData>();
-		int treasure = 1;
+		int treasure = DUNGEON_TREASURE_NORMAL;
 		bool has_dig_item = UserData.Instance.HasBonus;
 		if(UserData.Instance.HasBonus && win){
 			treasure = DUNGEON_TREASURE_BONUS;
@@ -1068,7 +1068,7 @@ public class BattleController : Singleton<BattleController> {
 	public static int MasteryRewardRatedValue(int value){
 		float rate = 1f;
 		if(UserData.Instance.BasicData.MasterLeagueRank >= 2){
-			rate += (float)0.5f * (UserData.Instance.BasicData.MasterLeagueRank - 1);
+			rate += 0.5f * (UserData.Instance.BasicData.MasterLeagueRank - 1);
 			value = Mathf.RoundToInt((float)value * rate);
 		}
 		return value;
@@ -1379,7 +1379,7 @@ public class BattleController : Singleton<BattleController> {
 		}
 		BattleHandCardManager.Instance.OpenAllCardsImmediate();
 		if(BattleFirst){
-			this.BasicData.DrawableNext = 5 - this.PlayerBattler.CardList.HandCards.Count;
+			this.BasicData.DrawableNext = BattlerData.POSS_HAND_MAX - this.PlayerBattler.CardList.HandCards.Count;
 		}
 	}
 
@@ -1465,7 +1465,7 @@ public class BattleController : Singleton<BattleController> {
 		if(this.RecentLucky > 0 && r.Next(0, 100) < 20 * this.RecentLucky) rarity ++;
 		if(this.RecentLucky < 0 && r.Next(0, 100) < -20 * this.RecentLucky) rarity --;
 		if(rarity < 1) rarity = 1;
-		if(rarity > 4) rarity = 4;
+		if(rarity > CardMaster.CARD_RARITY_MAX) rarity = CardMaster.CARD_RARITY_MAX;
 
 		if(this.RecentRarity > 0){
 			rarity = RecentRarity;
@@ -1532,8 +1532,8 @@ public class BattleController : Singleton<BattleController> {
 		var enables = Masters.GetByCond<CardAwakenMaster>( m=> !m.BadStatus);
 		enables = enables.OrderBy( m=> r.Next() ).ToList();
 		int level = r.Next(0, 4) + 1;
-		var awge = enables.First();
-		if(awge.GetValueByLevel(level) > 0){
+		var awaken = enables.First();
+		if(awaken.GetValueByLevel(level) > 0){
 			int rn = r.Next(0, cards.Count);
 			var c = cards[rn];
 			c.Awaken = true;
