@@ -110,7 +110,7 @@ public class BattlerCardList : MonoBehaviour
 
 		int GrowBase = (diff >= 6 ) ? Mathf.FloorToInt(((float)diff - 3f) / 3f) : 0;
 
-		at = NumberHelper.Range(minat, (at - (int)GrowBase), at);
+		at = NumberHelper.Range(minat, (at - GrowBase), at);
 
         return at;
 	}
@@ -166,7 +166,7 @@ public class BattlerCardList : MonoBehaviour
 			//もし、異常を持っていたら、差し引く
 			if(Parent.AilmentList.HasPassive(awk.KeyString) > 0)
 			{
-				pValue -= (double)Parent.AilmentList.HasPassive(awk.KeyString);
+				pValue -= Parent.AilmentList.HasPassive(awk.KeyString);
 			}
 
 			// 効果が残ってるようであれば復元させる。
