@@ -1800,10 +1800,10 @@ public class BattlerData : MonoBehaviour
 
     public void PastTurnForAssalt()
     {
-        var topi = CardList.HandCards.FirstOrDefault();
-        if (topi != null)
+        var topCard = CardList.HandCards.FirstOrDefault();
+        if (topCard != null)
         {
-            topi.TurnCount = 0;
+            topCard.TurnCount = 0;
         }
     }
 
