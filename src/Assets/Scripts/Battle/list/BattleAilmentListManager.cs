@@ -114,16 +114,16 @@ public class BattleAilmentListManager : GridPanelBase {
 
 		foreach (AilmentIcon child in GetComponentsInChildren<AilmentIcon>()) {
 			if (child.Ailment != null) {
-				bool hasToDestroy = false;
+				bool listed = false;
 				foreach (BattlerAilmentData correct in correctList) {
 					if (child.Ailment.Key == correct.Key) {
 						child.ReloadData (correct);
-						hasToDestroy = true;
+						listed = true;
 						excludeKeys.Add (correct.Key);
 						break;
 					}
 				}
-				if (!hasToDestroy) {
+				if (!listed) {
 					Destroy (child.gameObject);
 				}
 				continue;
