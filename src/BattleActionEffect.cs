@@ -73,13 +73,13 @@ BattleActionEffect
     {
         OnEndAct = OnEnd;
         float waitTime = 0.3f;
-        double var = 0.3f;
+        double amount = 0.3f;
         switch (key) {
         case ACTION_NAME_NDAMAGE:
             if (user.Opponent.CanAttacked ()) {
-                var = user.GetNDamage (value);
+                amount = user.GetNDamage (value);
                 Parent.DamageCount++;
-                Parent.DamageSum += user.Opponent.DealtDamage (var, false);
+                Parent.DamageSum += user.Opponent.DealtDamage (amount, false);
                 user.AfterNDamage (this);
                 user.Opponent.AfterNDamaged (this);
                 if (UserData.Instance.BasicData.SkipPopEffect) {
@@ -91,9 +91,9 @@ BattleActionEffect
          break;
         case ACTION_NAME_FDAMAGE:
             if (user.Opponent.CanAttacked ()) {
-                var = user.GetFDamage (value);
+                amount = user.GetFDamage (value);
                 Parent.DamageCount++;
-                Parent.DamageSum += user.Opponent.DealtDamage (var, true);
+                Parent.DamageSum += user.Opponent.DealtDamage (amount, true);
                 user.AfterFDamage (this);
                 user.Opponent.AfterFDamaged (this);
                 if (UserData.Instance.BasicData.SkipPopEffect) {
@@ -105,9 +105,9 @@ BattleActionEffect
             break;
         case ACTION_NAME_NDAMAGED:
             if (user.CanAttacked ()) {
-                var = user.Opponent.GetNDamage (value);
+                amount = user.Opponent.GetNDamage (value);
                 Parent.DamagedCount++;
-                Parent.DamagedSum += user.DealtDamage (var, false);
+                Parent.DamagedSum += user.DealtDamage (amount, false);
                 user.Opponent.AfterNDamage (this);
                 user.AfterNDamaged (this);
                 if (UserData.Instance.BasicData.SkipPopEffect) {
@@ -119,9 +119,9 @@ BattleActionEffect
             break;
         case ACTION_NAME_FDAMAGED:
             if (user.CanAttacked ()) {
-                var = user.Opponent.GetFDamage (value);
+                amount = user.Opponent.GetFDamage (value);
                 Parent.DamagedCount++;
-                Parent.DamagedSum += user.DealtDamage (var, true);
+                Parent.DamagedSum += user.DealtDamage (amount, true);
                 user.Opponent.AfterFDamage (this);
                 user.AfterFDamaged (this);
                 if (UserData.Instance.BasicData.SkipPopEffect) {
@@ -146,13 +146,13 @@ BattleActionEffect
             break;
         case ACTION_NAME_HEAL:
             if (user.CanAttacked ()) {
-                var = user.GetHeal (value);
-                if (var >= 0) {
-                    user.HealedHP (var);
+                amount = user.GetHeal (value);
+                if (amount >= 0) {
+                    user.HealedHP (amount);
                     user.AfterHealed (this);
                 } else {
                     Parent.DamagedCount++;
-                    Parent.DamagedSum += user.DealtDamage (-var, true);
+                    Parent.DamagedSum += user.DealtDamage (-amount, true);
                     user.Opponent.AfterFDamage (this);
                     user.AfterFDamaged (this);
                 }
@@ -169,13 +169,13 @@ BattleActionEffect
             break;
         case ACTION_NAME_HEALED:
             if (user.Opponent.CanAttacked ()) {
-                var = user.Opponent.GetHeal (value);
-                if (var >= 0) {
-                    user.Opponent.HealedHP (var);
+                amount = user.Opponent.GetHeal (value);
+                if (amount >= 0) {
+                    user.Opponent.HealedHP (amount);
                     user.Opponent.AfterHealed (this);
                 } else {
                     Parent.DamageCount++;
-                    Parent.DamageSum += user.Opponent.DealtDamage (-var, true);
+                    Parent.DamageSum += user.Opponent.DealtDamage (-amount, true);
                     user.AfterFDamage (this);
                     user.Opponent.AfterFDamaged (this);
                 }
