@@ -60,20 +60,20 @@ public class BattleResultPanel : Singleton<BattleResultPanel>
 	{
 		var ts = GameData.RealTime.AddSeconds (BattleController.Instance.BasicData.PlayedTime) - GameData.RealTime;
 		var ts2 = GameData.RealTime.AddSeconds (BattleController.Instance.BasicData.WaitTimeSum) - GameData.RealTime;
-		var str1 = string.Format ("{0}:{1}:{2}.{3}"
+		var playedTime = string.Format ("{0}:{1}:{2}.{3}"
 			, ts.Hours.ToString ("00")
 			, ts.Minutes.ToString ("00")
 			, ts.Seconds.ToString ("00")
 			, (ts.Milliseconds < 1000 ? ts.Milliseconds / 10f : 0f).ToString ("00"));
-		var str2 = string.Format ("{0}:{1}:{2}.{3}"
+		var thinkTime = string.Format ("{0}:{1}:{2}.{3}"
 			, ts2.Hours.ToString ("00")
 			, ts2.Minutes.ToString ("00")
 			, ts2.Seconds.ToString ("00")
 			, (ts2.Milliseconds < 1000 ? ts2.Milliseconds / 10f : 0f).ToString ("00"));
-		var str3 = (BattleController.Instance.GetWaitTimeScoreRate () * 100f).ToString ("00.00");
-		var str4 = (BattleController.Instance.GetUsedTurnScoreRate () * 100f).ToString ("00.00");
-		var str5 = BattleController.Instance.BasicData.UsedEndingTurn.ToString ();
-		var str6 = BattleController.Instance.Score.ToString ("N0");
+		var waitRate = (BattleController.Instance.GetWaitTimeScoreRate () * 100f).ToString ("00.00");
+		var turnRate = (BattleController.Instance.GetUsedTurnScoreRate () * 100f).ToString ("00.00");
+		var usedTurn = BattleController.Instance.BasicData.UsedEndingTurn.ToString ();
+		var score = BattleController.Instance.Score.ToString ("N0");
 		var bestScore = UserData.Instance.BasicData.BestScore.ToString ("N0");
 		var isBest = UserData.Instance.BasicData.BestScore == BattleController.Instance.Score;
 		if (isBest) {
@@ -81,12 +81,12 @@ public class BattleResultPanel : Singleton<BattleResultPanel>
 		}
 
 		LblScore.text = string.Format ("{0}\n\n{2}\n\n{4}\n{6}\n<color=#FF0>{5}</color>\n{7}"
-			, str1
-			, str2
+			, playedTime
+			, thinkTime
 			, string.Empty
-			, str5
+			, usedTurn
 			, string.Empty
-			, str6
+			, score
 			, GetBestRecordSpace (isBest)
 			, bestScore);
 
