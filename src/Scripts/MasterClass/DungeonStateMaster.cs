@@ -67,22 +67,22 @@ public class DungeonStateMaster : MasterBase {
 					var type = effect.First();
 					var target = effect.Skip(1).First();
 					var ailment = effect.Skip(2).First();
-					var sChr = effect.Skip(3).First();
-					var iChr = Int32.Parse(sChr);
+					var sValue = effect.Skip(3).First();
+					var iValue = Int32.Parse(sValue);
 					var statement = Masters.GetOneByCond<StatementMaster>(r => r.KeyString == ailment);
 					switch(type) {
 					case "passive":
 						_EffectDetail += string.Format(LangManager.GetString("WORD_MAP_EFFECT_PASSIVE"), 
 							target == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"),
-							sChr, statement.DispName) + " ";
+							sValue, statement.DispName) + " ";
 
 						if(!ailments.Contains(ailment)) { ailments.Add(ailment); }
 						break;
 					case "ailment":
-						var sHands = effect.Skip(4).First();
+						var sTurn = effect.Skip(4).First();
 						_EffectDetail += string.Format(LangManager.GetString("WORD_MAP_EFFECT_AILMENT"),
 							target == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"),
-							sChr, statement.DispName, sHands) + " ";
+							sValue, statement.DispName, sTurn) + " ";
 
 						if(!ailments.Contains(ailment)) { ailments.Add(ailment); }
 						break;
@@ -110,21 +110,21 @@ public class DungeonStateMaster : MasterBase {
 					var type = effect.First();
 					var target = effect.Skip(1).First();
 					var ailment = effect.Skip(2).First();
-					var sChr = effect.Skip(3).First();
-					var iChr = Int32.Parse(sChr);
+					var sValue = effect.Skip(3).First();
+					var iValue = Int32.Parse(sValue);
 					var statement = Masters.GetOneByCond<StatementMaster>(r => r.KeyString == ailment);
 					switch(type) {
 					case "passive":
 						_EffectEasyDesc += string.Format(LangManager.GetString("WORD_MAP_EFFECT_PASSIVE"), 
 							target == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"),
-							sChr, statement.DispName) + "\n";
+							sValue, statement.DispName) + "\n";
 
 						break;
 					case "ailment":
-						var sHands = effect.Skip(4).First();
+						var sTurn = effect.Skip(4).First();
 						_EffectEasyDesc += string.Format(LangManager.GetString("WORD_MAP_EFFECT_AILMENT"),
 							target == "self" ? LangManager.GetString("WORD_SELF") : LangManager.GetString("WORD_OPPO"),
-							sChr, statement.DispName, sHands) + "\n";
+							sValue, statement.DispName, sTurn) + "\n";
 
 						break;
 					}
