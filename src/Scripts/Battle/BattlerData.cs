@@ -168,7 +168,7 @@ public class BattlerData : MonoBehaviour
                 Value = 15,
             });
         }
-        if (BattleController.Instance.ThisDungeon.AtWat)
+        if (BattleController.Instance.ThisDungeon.AtWar)
         {
             AilmentList.AddPassive(new BattlerAilmentData
             {

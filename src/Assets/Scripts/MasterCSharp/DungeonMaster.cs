@@ -62,7 +62,7 @@ public class DungeonMaster : MasterBase
 	public bool FullLucky   { get { return IsExtra("FullLucky");    } }
 	public bool Burning   { get { return IsExtra("Burning");   } }
 	public bool Recovery   { get { return IsExtra("Recovery");   } }
-    public bool AtWat   { get { return IsExtra("AtWar");   } }
+    public bool AtWar   { get { return IsExtra("AtWar");   } }
     public bool Poison   { get { return IsExtra("Poison");   } }
     public bool Immune   { get { return IsExtra("Immune");   } }
 	public bool InDark    { get { return IsExtra("InDark");  } }
@@ -308,12 +308,12 @@ public class DungeonMaster : MasterBase
         return ret;
     }
 
-    public EnemyMaster GetBossByRank(int floor) {
+    public EnemyMaster GetBossByRank(int rank) {
         Debug.Log(BossEnemys[0].ID);
         Debug.Log(BossEnemys[1].ID);
         return
             BossEnemys
-                .Where(m => m.Rank == floor && m.IsBoss)
+                .Where(m => m.Rank == rank && m.IsBoss)
                 .OrderBy(m => UnityEngine.Random.Range(0, 100))
                 .FirstOrDefault();
     }
@@ -552,9 +552,9 @@ public class DungeonMaster : MasterBase
         return LangManager.GetString("WORD_DIFFICULTY_" + diff.ToString());
     }
 
-    public static DungeonMaster GetByID(string CardID) {
-        if(!_IDStock.ContainsKey(CardID)) { _IDStock[CardID] = Masters.GetByID<DungeonMaster>(CardID); }
-		if(ReferenceEquals(_IDStock[CardID], null)) { _IDStock[CardID] = Masters.GetByID<DungeonMaster>(CardID); }
-        return _IDStock[CardID];
+    public static DungeonMaster GetByID(string DungeonID) {
+        if(!_IDStock.ContainsKey(DungeonID)) { _IDStock[DungeonID] = Masters.GetByID<DungeonMaster>(DungeonID); }
+		if(ReferenceEquals(_IDStock[DungeonID], null)) { _IDStock[DungeonID] = Masters.GetByID<DungeonMaster>(DungeonID); }
+        return _IDStock[DungeonID];
     }
 }
