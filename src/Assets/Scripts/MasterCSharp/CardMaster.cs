@@ -580,11 +580,11 @@ public class CardMaster : MasterBase
           break;
         case "Convert":
         case "Transfer":
-          string to2 = oneAction.Skip(3).First();
-          StatementMaster toMaster2 = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == to2);
-          if (!totalAilmentLi.Contains(toMaster2.DispName))
+          string to = oneAction.Skip(3).First();
+          StatementMaster toMaster = Masters.GetOneByCond<StatementMaster>(m => m.KeyString == to);
+          if (!totalAilmentLi.Contains(toMaster.DispName))
           {
-            totalAilmentLi.Add(toMaster2.DispName);
+            totalAilmentLi.Add(toMaster.DispName);
           }
           break;
         case "CureState":
