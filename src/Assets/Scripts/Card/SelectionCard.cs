@@ -393,14 +393,14 @@ public class SelectionCard : GridRowBase
                     break;
                 }
 
-                int Count = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == false).Count();
-                int Count2 = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == true).Count();
+                int CraftOwned = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == false).Count();
+                int CraftAwakened = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == true).Count();
 
                 UserData.Instance.SetTempCurrency(-ThisCard.CraftPrice());
 
 
                 DialogPanel.OpenConfirm(string.Format(LangManager.GetString("TEXT_CARDS_CRAFT_CONFIRM"), ThisCard.CraftPrice().ToString("N0")
-                , Count.ToString(), Count2.ToString(), ThisCard.ThisMaster().Rarity.ToString()), LangManager.GetString("WORD_OK"), LangManager.GetString("WORD_CANCEL"),
+                , CraftOwned.ToString(), CraftAwakened.ToString(), ThisCard.ThisMaster().Rarity.ToString()), LangManager.GetString("WORD_OK"), LangManager.GetString("WORD_CANCEL"),
                 t =>
                 {
                     if (t)
@@ -450,14 +450,14 @@ public class SelectionCard : GridRowBase
                     break;
                 }
 
-                int Count3 = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == false).Count();
-                int Count4 = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == true).Count();
+                int FameOwned = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == false).Count();
+                int FameAwakened = UserData.Instance.CardData.PossCards.Where(c => c.CardID == ThisCard.CardID && c.Awaken == true).Count();
 
                 UserData.Instance.SetTempCurrency(0, 0, -Cost);
 
 
                 DialogPanel.OpenConfirm(string.Format(LangManager.GetString("TEXT_CARDS_FAME_CRAFT_CONFIRM"), Cost.ToString("N0")
-                , Count3.ToString(), Count4.ToString()), LangManager.GetString("WORD_OK"), LangManager.GetString("WORD_CANCEL"),
+                , FameOwned.ToString(), FameAwakened.ToString()), LangManager.GetString("WORD_OK"), LangManager.GetString("WORD_CANCEL"),
                 t =>
                 {
                     if (t)
