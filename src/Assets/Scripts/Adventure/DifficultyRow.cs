@@ -27,9 +27,9 @@ public class DifficultyRow : GridRowBase
         pos.y = GetCHPosY();
         CHImage.GetComponent<RectTransform>().anchoredPosition = pos;
 
-		if (difficulty >= 4)
+		if (difficulty >= DungeonMaster.DIFFICULTY_CHALLENGER_LINE)
 		{
-			LblName.text = string.Format(LangManager.GetString("WORD_DIFFICULTY_" + 4), (difficulty-4+1));
+			LblName.text = string.Format(LangManager.GetString("WORD_DIFFICULTY_" + DungeonMaster.DIFFICULTY_CHALLENGER_LINE), (difficulty-DungeonMaster.DIFFICULTY_CHALLENGER_LINE+1));
 		}
         else
         {

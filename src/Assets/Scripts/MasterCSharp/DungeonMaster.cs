@@ -545,9 +545,9 @@ public class DungeonMaster : MasterBase
     }
 
     public static string DifficultyName(int diff) {
-        if(diff >= 4) {
-            var starts3 = diff - 4 + 1;
-			return string.Format(LangManager.GetString("WORD_DIFFICULTY_" + DungeonMaster.DIFFICULTY_CHALLENGER_LINE), starts3);
+        if(diff >= DIFFICULTY_CHALLENGER_LINE) {
+            var stars = diff - DIFFICULTY_CHALLENGER_LINE + 1;
+			return string.Format(LangManager.GetString("WORD_DIFFICULTY_" + DungeonMaster.DIFFICULTY_CHALLENGER_LINE), stars);
         }
         return LangManager.GetString("WORD_DIFFICULTY_" + diff.ToString());
     }

@@ -90,7 +90,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
             }
             else if (single.Challenge)
             {
-                SetDiff(4);
+                SetDiff(DungeonMaster.DIFFICULTY_CHALLENGER_LINE);
             }
         }
 
@@ -102,7 +102,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
 
         BtnRandom.interactable = UserData.Instance.BasicData.ClearedDungeon.Count > 0;
         BtnRanking.interactable = BtnMastery.interactable = BtnNewRanking.interactable = UserData.Instance.BasicData.ClearedDifficulty >= 0;
-        BtnNotorious.interactable = UserData.Instance.BasicData.ClearedDifficulty >= 4;
+        BtnNotorious.interactable = UserData.Instance.BasicData.ClearedDifficulty >= DungeonMaster.DIFFICULTY_CHALLENGER_LINE;
 
         if (PreSelect)
         {
@@ -218,7 +218,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
                 }
                 break;
             case 3:
-                if (UserData.Instance.BasicData.ClearedDifficulty < 4)
+                if (UserData.Instance.BasicData.ClearedDifficulty < DungeonMaster.DIFFICULTY_CHALLENGER_LINE)
                 {
                     return;
                 }
@@ -261,7 +261,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
         }
         else if (ThisDungeon.Mastery)
         {
-            ThisDiff = 4;
+            ThisDiff = DungeonMaster.DIFFICULTY_CHALLENGER_LINE;
             ConfirmPanel.SetActive(true);
             LblDeck.text = "Random Deck";
             ConfirmDungeon.SetOne(ThisDungeon);

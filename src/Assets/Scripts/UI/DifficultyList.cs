@@ -22,7 +22,7 @@ public class DifficultyList : GridPanelBase {
 			datalist.Add( new DifficultyRow.DifficultyRowData(){ difficulty = 0 } );
 		}
 		else if( ThisDungeon.ScoreByRealtime || ThisDungeon.Mastery){
-			datalist.Add( new DifficultyRow.DifficultyRowData(){ difficulty = 4 } );
+			datalist.Add( new DifficultyRow.DifficultyRowData(){ difficulty = DungeonMaster.DIFFICULTY_CHALLENGER_LINE } );
 		}
 		else if( ThisDungeon.Ranking ){
 			for( int i = 4 ; i <= 12 ; i+=2 ){
@@ -30,7 +30,7 @@ public class DifficultyList : GridPanelBase {
 			}
 		}
 		else if( ThisDungeon.NoLowDiff ){
-			for( int i = 4 ; i <= UserData.Instance.BasicData.MaxDifficulty ; i++ ){
+			for( int i = DungeonMaster.DIFFICULTY_CHALLENGER_LINE ; i <= UserData.Instance.BasicData.MaxDifficulty ; i++ ){
 				datalist.Add( new DifficultyRow.DifficultyRowData(){ difficulty = i } );
 			}
 		}
