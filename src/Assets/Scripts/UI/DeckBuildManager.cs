@@ -62,7 +62,7 @@ public class DeckBuildManager : Singleton<DeckBuildManager> {
 
 	public void AddCardToDeck( SelectionCard sc ){
 		double cnt = ThisDeck.Cards.Where(c => c.CardID == sc.ThisCard.CardID).Count();
-		double max = sc.ThisCard.ThisMaster().Rarity >= 4 ? 1 : UserData.SAME_CARD_POSS_MAX;
+		double max = sc.ThisCard.ThisMaster().Rarity >= CardMaster.CARD_RARITY_MAX ? 1 : UserData.SAME_CARD_POSS_MAX;
 		if( cnt >= max ){
 			if( max == 1 ){
 				DialogPanel.OpenToast( LangManager.GetString("TEXT_ALERT_DECK_SAME_FULL_4"));
