@@ -23,7 +23,7 @@ public class DifficultyRankingRow : MonoBehaviour {
 				yield return ope;
 				yield return new WaitForSeconds(0.1f);
 				
-				GameObject.FindObjectOfType<RankingListManager> ().ResetList (1);
+				GameObject.FindObjectOfType<RankingListManager> ().ResetList ((int)RankingList.ListCategory.WEEK);
 			}
 			else{
 				AsyncOperation ope = Application.LoadLevelAdditiveAsync("menu-town-ranking");
@@ -31,7 +31,7 @@ public class DifficultyRankingRow : MonoBehaviour {
 				yield return new WaitForSeconds(0.1f);
 				
 				GameObject.FindObjectOfType<RankingListManager> ().SelectedKey = dm.ID;
-				GameObject.FindObjectOfType<RankingListManager> ().ResetList (4);
+				GameObject.FindObjectOfType<RankingListManager> ().ResetList ((int)RankingList.ListCategory.DUNGEON);
 			}
 		}
 	}

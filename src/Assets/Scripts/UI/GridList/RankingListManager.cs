@@ -10,7 +10,7 @@ public class RankingListManager : MonoBehaviour {
 	public string SelectedKey;
 
 	void OnEnable() {
-		ResetList(0);
+		ResetList((int)RankingList.ListCategory.BEST);
 	}
 
 	public void ResetList(int Category) {
