@@ -165,7 +165,6 @@ public class BuyPackManager : MonoBehaviour
 
         for (int i = 0; i < BlankCards.Length; i++)
         {
-            RectTransform t = BlankCards[i];
             iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 0.5f,
                                                    "delay", 0.2f * i,
                                                    "easetype", t1,
