@@ -8,7 +8,7 @@ public class TownCraftManager : Singleton<TownCraftManager>
 
     public static new TownCraftManager Instance
     {
-        get { return (TownCraftManager)mInstance; }
+        get { return mInstance; }
         set { mInstance = value; }
     }
 

@@ -56,7 +56,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
     {
         get
         {
-            return (DungeonPrepareManager)Singleton<DungeonPrepareManager>.mInstance;
+            return Singleton<DungeonPrepareManager>.mInstance;
         }
         set
         {
@@ -97,7 +97,7 @@ public class DungeonPrepareManager : Singleton<DungeonPrepareManager>
         Debug.Log(UserData.Instance.BasicData.AvailableDungeons.Count);
         UserData.Instance.BasicData.AvailableDungeons.ForEach(delegate(string d) 
         {
-            Debug.Log(d.ToString());
+            Debug.Log(d);
         });
 
         BtnRandom.interactable = UserData.Instance.BasicData.ClearedDungeon.Count > 0;

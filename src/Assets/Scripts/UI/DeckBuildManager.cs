@@ -7,7 +7,7 @@ using System.Linq;
 public class DeckBuildManager : Singleton<DeckBuildManager> {
 	// For convenience sake---------------------------------------
 	public static DeckBuildManager Instance{
-		get{ return mInstance as DeckBuildManager;}
+		get{ return mInstance;}
 		set{ mInstance = value;}
 	}
 

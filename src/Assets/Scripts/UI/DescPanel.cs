@@ -6,7 +6,7 @@ public class DescPanel : Singleton<DescPanel> {
 
 	// For convenience sake---------------------------------------
 	public static DescPanel Instance{
-		get{ return mInstance as DescPanel;}
+		get{ return mInstance;}
 		set{ mInstance = value;}
 	}
 

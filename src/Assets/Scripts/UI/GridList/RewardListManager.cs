@@ -25,7 +25,7 @@ public class RewardListManager : Singleton<RewardListManager> {
 	public bool DirectSellMode = false;
 
 	public static new RewardListManager Instance {
-		get { return Singleton<RewardListManager>.mInstance as RewardListManager; }
+		get { return Singleton<RewardListManager>.mInstance; }
 		set { Singleton<RewardListManager>.mInstance = value; }
 	}
 
