@@ -15,7 +15,7 @@ public class BattleStatementPanel : Singleton<BattleStatementPanel>
 
 	public static BattleStatementPanel Instance {
 		get { 
-			return mInstance as BattleStatementPanel; 
+			return mInstance; 
 		}
 		set {
 			mInstance = value;

@@ -19,7 +19,7 @@ public class BattlePickCardManager : Singleton<BattlePickCardManager>
 
 	public static BattlePickCardManager Instance
 	{
-		get { return mInstance as BattlePickCardManager; }
+		get { return mInstance; }
 		set { mInstance = value; }
 	}
 

@@ -16,7 +16,7 @@ public class BattleResultPanel : Singleton<BattleResultPanel>
 
 	public static BattleResultPanel Instance {
 		get {
-			return mInstance as BattleResultPanel;
+			return mInstance;
 		}
 		set {
 			mInstance = value;

@@ -8,7 +8,7 @@ using System;
 
 public class BattleController : Singleton<BattleController> {
 	public static BattleController Instance {
-		get { return (BattleController)mInstance; }
+		get { return mInstance; }
 		set{ mInstance = value; }
 	}
 	public static int DungeonDifficulty = 0;

@@ -11,7 +11,7 @@ public class BarDrinkManager: Singleton<BarDrinkManager> {
 
 	public static BarDrinkManager Instance {
 		get {
-			return (BarDrinkManager)mInstance;
+			return mInstance;
 		}
 
 		set {

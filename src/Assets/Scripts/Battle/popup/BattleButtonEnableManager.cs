@@ -6,7 +6,7 @@ public class BattleButtonEnableManager: Singleton<BattleButtonEnableManager> {
 
 	public static BattleButtonEnableManager Instance {
 		get {
-			return (BattleButtonEnableManager)mInstance;
+			return mInstance;
 		}
 
 		set {

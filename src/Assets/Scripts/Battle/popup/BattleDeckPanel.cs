@@ -7,7 +7,7 @@ public class BattleDeckPanel: Singleton<BattleDeckPanel> {
 
 	public static BattleDeckPanel Instance {
 		get {
-			return (BattleDeckPanel)mInstance;
+			return mInstance;
 		}
 
 		set {

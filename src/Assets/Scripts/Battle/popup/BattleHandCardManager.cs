@@ -5,7 +5,7 @@ public class BattleHandCardManager: Singleton<BattleHandCardManager> {
 
 	public static BattleHandCardManager Instance {
 		get {
-			return (BattleHandCardManager)mInstance;
+			return mInstance;
 		}
 
 		set {

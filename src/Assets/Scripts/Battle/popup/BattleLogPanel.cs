@@ -7,7 +7,7 @@ public class BattleLogPanel: Singleton<BattleLogPanel> {
 
 	public static BattleLogPanel Instance {
 		get {
-			return (BattleLogPanel)mInstance;
+			return mInstance;
 		}
 
 		set {
